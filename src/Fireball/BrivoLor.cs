@@ -643,7 +643,7 @@ namespace Fireball {
         public string[] sb_names = new string[] { "", "", "", "", "", "", "", "", "", "" };
 
         //previous frame snapshot for double buffering
-        public ResolveTexture2D previous_frame;
+        public RenderTarget2D previous_frame, frame_target;
         public RenderTarget2D refraction_target;
         public RenderTarget2D normal_target;
         public Effect refraction_effect;
@@ -808,26 +808,27 @@ namespace Fireball {
             refraction_target = new RenderTarget2D(
                 graphics.GraphicsDevice,
                 graphics.GraphicsDevice.Viewport.Width,
-                graphics.GraphicsDevice.Viewport.Height, 1,
-                SurfaceFormat.Color, graphics.GraphicsDevice.PresentationParameters.MultiSampleType,
-                graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality);
+                graphics.GraphicsDevice.Viewport.Height, false,
+                SurfaceFormat.Color, DepthFormat.None,
+                graphics.GraphicsDevice.PresentationParameters.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             normal_target = new RenderTarget2D(
                 graphics.GraphicsDevice,
                 graphics.GraphicsDevice.Viewport.Width,
-                graphics.GraphicsDevice.Viewport.Height, 1,
-                SurfaceFormat.Color, graphics.GraphicsDevice.PresentationParameters.MultiSampleType,
-                graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality);
+                graphics.GraphicsDevice.Viewport.Height, false,
+                SurfaceFormat.Color, DepthFormat.None,
+                graphics.GraphicsDevice.PresentationParameters.MultiSampleCount, RenderTargetUsage.DiscardContents);
 
             int width = GraphicsDevice.PresentationParameters.BackBufferWidth;
             int height = GraphicsDevice.PresentationParameters.BackBufferHeight;
             SurfaceFormat format = GraphicsDevice.PresentationParameters.BackBufferFormat;
 
-            previous_frame = new ResolveTexture2D(
+            previous_frame = new RenderTarget2D(
                     graphics.GraphicsDevice,
                     graphics.GraphicsDevice.Viewport.Width,
-                    graphics.GraphicsDevice.Viewport.Height, 1,
-                    graphics.GraphicsDevice.PresentationParameters.BackBufferFormat);
+                    graphics.GraphicsDevice.Viewport.Height, false,
+                    graphics.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None);
+            frame_target = new RenderTarget2D(graphics.GraphicsDevice, width, height, false, format, DepthFormat.None);
 
             small_font = Content.Load<SpriteFont>("SmallFont");
             large_font = Content.Load<SpriteFont>("LargeFont");
@@ -2022,7 +2023,7 @@ namespace Fireball {
                         CreateExplosion(player_manager.player[0].position, temp_f, temp_f * 1.2f, 0.2f, false);
 
                         if (frame_counter_2 == 0) {
-                            particle_manager[(int)ParticleType.DRONE_MEDIUM].CreateSimpleExplosion(player_manager.player[0].position, 1, C_red4, C_yellow5, 0.2f + state_timer * 1.0f, 0.01f, 0.02f, 1.0f, 1.1f, 0.4f);
+                            particle_manager[(int)ParticleType.BG_CONE].CreateSimpleExplosion(player_manager.player[0].position, 1, C_red4, C_yellow5, 0.2f + state_timer * 1.0f, 0.01f, 0.02f, 1.0f, 1.1f, 0.4f);
                         }
 
                         player_manager.player[0].AddBoost(0.025f);
@@ -2426,8 +2427,8 @@ namespace Fireball {
 
         public void MenuDraw(GameTime game_time) {
             // Draw to refraction target buffer
-            graphics.GraphicsDevice.SetRenderTarget(0, refraction_target);
-            sprite_batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            graphics.GraphicsDevice.SetRenderTarget(refraction_target);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             graphics.GraphicsDevice.Clear(C_blue0);
             DrawBG();
@@ -2436,11 +2437,11 @@ namespace Fireball {
             sprite_batch.End();
 
             // Create normal map
-            graphics.GraphicsDevice.SetRenderTarget(0, null);
+            graphics.GraphicsDevice.SetRenderTarget(null);
             RenderNormalMap();
 
             // Draw everything else
-            sprite_batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawUITop();
             if (bg_flash > 0.0f) {
@@ -2453,10 +2454,10 @@ namespace Fireball {
             bloom.Settings = BloomSettings.PresetSettings[1];
             base.Draw(game_time);
 
-            graphics.GraphicsDevice.ResolveBackBuffer(previous_frame);
+            ResolveFrame();
 
             // Save back buffer for other process
-            sprite_batch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             sprite_batch.Draw(previous_frame, new Rectangle(0, 0, BrivoLor.VIEWPORT_WIDTH, BrivoLor.VIEWPORT_HEIGHT), Color.White);
 
             sprite_batch.End();
@@ -2465,8 +2466,8 @@ namespace Fireball {
 
         public void GameplayDraw(GameTime game_time) {
             // Draw to refraction target buffer
-            graphics.GraphicsDevice.SetRenderTarget(0, refraction_target);
-            sprite_batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            graphics.GraphicsDevice.SetRenderTarget(refraction_target);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             graphics.GraphicsDevice.Clear(C_black);
 
@@ -2483,11 +2484,11 @@ namespace Fireball {
             sprite_batch.End();
 
             // Create normal map
-            graphics.GraphicsDevice.SetRenderTarget(0, null);
+            graphics.GraphicsDevice.SetRenderTarget(null);
             RenderNormalMap();
 
             // Draw everything else
-            sprite_batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawPlayer3();
             DrawUITop();
@@ -2502,10 +2503,10 @@ namespace Fireball {
             bloom.Settings = BloomSettings.PresetSettings[1];
             base.Draw(game_time);
 
-            graphics.GraphicsDevice.ResolveBackBuffer(previous_frame);
+            ResolveFrame();
 
             // Save back buffer for other process
-            sprite_batch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             sprite_batch.Draw(previous_frame, new Rectangle(0, 0, BrivoLor.VIEWPORT_WIDTH, BrivoLor.VIEWPORT_HEIGHT), Color.White);
 
             sprite_batch.End();
@@ -2514,10 +2515,10 @@ namespace Fireball {
         public void RenderNormalMap() {
             //---------------------------------
             //normal_target
-            graphics.GraphicsDevice.SetRenderTarget(0, normal_target);
-            graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+            graphics.GraphicsDevice.SetRenderTarget(normal_target);
+            graphics.GraphicsDevice.Clear(Color.Transparent);
 
-            sprite_batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawNormalMaps();
 
@@ -2525,28 +2526,32 @@ namespace Fireball {
             //---------------------------------
             //main_target
 
-            graphics.GraphicsDevice.SetRenderTarget(0, null);
+            graphics.GraphicsDevice.SetRenderTarget(frame_target);
 
-            graphics.GraphicsDevice.Textures[1] = normal_target.GetTexture();
+            graphics.GraphicsDevice.Textures[1] = normal_target;
             graphics.GraphicsDevice.Textures[2] = previous_frame;
 
-            sprite_batch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            sprite_batch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
-            refraction_effect.Begin();
 
             foreach (EffectPass pass in refraction_effect.CurrentTechnique.Passes) {
-                pass.Begin();
+                pass.Apply();
 
-                sprite_batch.Draw(refraction_target.GetTexture(),
+                sprite_batch.Draw(refraction_target,
                                 new Rectangle(0, 0,
                                     graphics.GraphicsDevice.PresentationParameters.BackBufferWidth,
                                     graphics.GraphicsDevice.PresentationParameters.BackBufferHeight), Color.White);
-
-                pass.End();
             }
-            refraction_effect.End();
 
             sprite_batch.End();
+        }
+
+        // The finished frame becomes the previous frame, and the back buffer is bound to show it.
+        private void ResolveFrame() {
+            RenderTarget2D finished = frame_target;
+            frame_target = previous_frame;
+            previous_frame = finished;
+            graphics.GraphicsDevice.SetRenderTarget(null);
         }
 
         public void DrawNormalMaps() {
@@ -2557,13 +2562,13 @@ namespace Fireball {
 
         public void DrawBG() {
             Color color = C_blue2h;
-            sprite_batch.Draw(textures[(int)GFX.BG_GRADIENT], BrivoLor.SCREEN_CENTER, null, color, 0.0f, texture_centers[(int)GFX.BG_GRADIENT], 2.0f, SpriteEffects.None, 0.0f);
+            sprite_batch.Draw(textures[(int)TextureList.BG2], BrivoLor.SCREEN_CENTER, null, color, 0.0f, texture_centers[(int)TextureList.BG2], 2.0f, SpriteEffects.None, 0.0f);
         }
 
         public void DrawBGFlash() {
             Color color = C_yellow5;
             color.A = (byte)(bg_flash * 255f);
-            sprite_batch.Draw(textures[(int)GFX.BG_GRADIENT], BrivoLor.SCREEN_CENTER, null, color, 0.0f, texture_centers[(int)GFX.BG_GRADIENT], 2.5f, SpriteEffects.None, 0.0f);
+            sprite_batch.Draw(textures[(int)TextureList.BG2], BrivoLor.SCREEN_CENTER, null, color, 0.0f, texture_centers[(int)TextureList.BG2], 2.5f, SpriteEffects.None, 0.0f);
         }
 
 
@@ -2577,12 +2582,12 @@ namespace Fireball {
                     c = player_manager.player[i].color0;
                     c.A = (byte)(255f * player_manager.player[i].alpha);
 
-                    sprite_batch.Draw(textures[(int)GFX.PLAYER_FIREBALL2], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)GFX.PLAYER_FIREBALL2], ScaleTransform(player_manager.player[i].scale2 * (0.25f + pulse_out * 0.05f)), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[(int)TextureList.PLAYER_FILL_H], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)TextureList.PLAYER_FILL_H], ScaleTransform(player_manager.player[i].scale2 * (0.25f + pulse_out * 0.05f)), SpriteEffects.None, 0);
 
                     c = player_manager.player[i].color;
                     c.A = (byte)(255f * player_manager.player[i].alpha);
 
-                    sprite_batch.Draw(textures[(int)GFX.PLAYER_FIREBALL1], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)GFX.PLAYER_FIREBALL1], ScaleTransform(player_manager.player[i].scale * (1f - pulse_out * 0.15f)), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[(int)TextureList.PLAYER_FILL], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)TextureList.PLAYER_FILL], ScaleTransform(player_manager.player[i].scale * (1f - pulse_out * 0.15f)), SpriteEffects.None, 0);
                 }
             }
         }
@@ -2594,7 +2599,7 @@ namespace Fireball {
                     Color c = Color.Lerp(player_manager.player[i].color3, player_manager.player[i].color2, player_manager.player[i].pulse_out);
                     c.A = (byte)(255f * player_manager.player[i].alpha);
 
-                    sprite_batch.Draw(textures[(int)GFX.PLAYER_HEATCORE], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)GFX.PLAYER_HEATCORE], ScaleTransform(player_manager.player[i].scale2 * (0.25f + pulse_out * 0.05f)), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[(int)TextureList.GRADIENT_CIRCLE], PositionTransform(player_manager.player[i].position), null, c, player_manager.player[i].rotation, texture_centers[(int)TextureList.GRADIENT_CIRCLE], ScaleTransform(player_manager.player[i].scale2 * (0.25f + pulse_out * 0.05f)), SpriteEffects.None, 0);
                 }
             }
         }
@@ -2626,7 +2631,7 @@ namespace Fireball {
                 if (enemy_manager.enemy[index].type == EnemyType.BOMB) {
                     c = C_blue2h;
                     c.A = (byte)(enemy_manager.enemy[index].alpha * 48f);
-                    sprite_batch.Draw(textures[(int)GFX.ENEMY_BURST], PositionTransform(enemy_manager.enemy[index].position), null, c, 0.0f, texture_centers[(int)GFX.ENEMY_BURST], ScaleTransform(1.33f * enemy_manager.enemy[index].detonate), SpriteEffects.None, 0f);
+                    sprite_batch.Draw(textures[(int)TextureList.ENEMY_BURST], PositionTransform(enemy_manager.enemy[index].position), null, c, 0.0f, texture_centers[(int)TextureList.ENEMY_BURST], ScaleTransform(1.33f * enemy_manager.enemy[index].detonate), SpriteEffects.None, 0f);
                 }
             }
         }
@@ -2644,22 +2649,22 @@ namespace Fireball {
         }
 
         private void DrawParticlesBG() {
-            for (int i = 0; i < particle_manager[(int)ParticleType.DRONE_SMALL].MAX_PARTICLES; i++) {
-                if (particle_manager[(int)ParticleType.DRONE_SMALL].particle[i].alive) {
-                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.DRONE_SMALL].texture_index], PositionTransform(particle_manager[(int)ParticleType.DRONE_SMALL].particle[i].position), null, particle_manager[(int)ParticleType.DRONE_SMALL].particle[i].color, particle_manager[0].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.DRONE_SMALL].texture_index], ScaleTransform(particle_manager[(int)ParticleType.DRONE_SMALL].particle[i].scale), SpriteEffects.None, 0);
+            for (int i = 0; i < particle_manager[(int)ParticleType.BG_CIRCLE].MAX_PARTICLES; i++) {
+                if (particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].alive) {
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], PositionTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].position), null, particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].color, particle_manager[0].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], ScaleTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].scale), SpriteEffects.None, 0);
                 }
             }
 
-            for (int i = 0; i < particle_manager[(int)ParticleType.DRONE_MEDIUM].MAX_PARTICLES; i++) {
-                if (particle_manager[(int)ParticleType.DRONE_MEDIUM].particle[i].alive) {
-                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.DRONE_MEDIUM].texture_index], PositionTransform(particle_manager[(int)ParticleType.DRONE_MEDIUM].particle[i].position), null, particle_manager[(int)ParticleType.DRONE_MEDIUM].particle[i].color, particle_manager[(int)ParticleType.DRONE_MEDIUM].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.DRONE_MEDIUM].texture_index], ScaleTransform(particle_manager[(int)ParticleType.DRONE_MEDIUM].particle[i].scale), SpriteEffects.None, 0);
+            for (int i = 0; i < particle_manager[(int)ParticleType.BG_CONE].MAX_PARTICLES; i++) {
+                if (particle_manager[(int)ParticleType.BG_CONE].particle[i].alive) {
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.BG_CONE].texture_index], PositionTransform(particle_manager[(int)ParticleType.BG_CONE].particle[i].position), null, particle_manager[(int)ParticleType.BG_CONE].particle[i].color, particle_manager[(int)ParticleType.BG_CONE].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.BG_CONE].texture_index], ScaleTransform(particle_manager[(int)ParticleType.BG_CONE].particle[i].scale), SpriteEffects.None, 0);
                 }
             }
 
-            for (int p = 0; p < particle_manager[(int)ParticleType.CELL_OUTLINE].MAX_PARTICLES; p++) {
-                if (particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.CELL_OUTLINE].texture_index], PositionTransform(particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].color, particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.CELL_OUTLINE].texture_index], ScaleTransform(particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].scale), particle_manager[(int)ParticleType.CELL_OUTLINE].particle[p].sprite_fx, 0);
+            for (int p = 0; p < particle_manager[(int)ParticleType.HOT_STREAK].MAX_PARTICLES; p++) {
+                if (particle_manager[(int)ParticleType.HOT_STREAK].particle[p].alive) {
+                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.HOT_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].color, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.HOT_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].scale), particle_manager[(int)ParticleType.HOT_STREAK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2668,20 +2673,20 @@ namespace Fireball {
             Rectangle frame = Rectangle.Empty;
             frame.Height = 64;
             frame.Width = 64;
-            Vector2 center = texture_centers[particle_manager[(int)ParticleType.ICE_SHARD].texture_index];
+            Vector2 center = texture_centers[particle_manager[(int)ParticleType.ICE_SPARK].texture_index];
             center.X = 32;
 
-            for (int i = 0; i < particle_manager[(int)ParticleType.ICE_SHARD].MAX_PARTICLES; i++) {
-                if (particle_manager[(int)ParticleType.ICE_SHARD].particle[i].alive) {
-                    frame.X = 64 * particle_manager[(int)ParticleType.ICE_SHARD].particle[i].frame;
+            for (int i = 0; i < particle_manager[(int)ParticleType.ICE_SPARK].MAX_PARTICLES; i++) {
+                if (particle_manager[(int)ParticleType.ICE_SPARK].particle[i].alive) {
+                    frame.X = 64 * particle_manager[(int)ParticleType.ICE_SPARK].particle[i].frame;
 
-                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.ICE_SHARD].texture_index], PositionTransform(particle_manager[(int)ParticleType.ICE_SHARD].particle[i].position), frame, particle_manager[(int)ParticleType.ICE_SHARD].particle[i].color, particle_manager[(int)ParticleType.ICE_SHARD].particle[i].rotation, center, ScaleTransform(particle_manager[(int)ParticleType.ICE_SHARD].particle[i].scale), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.ICE_SPARK].texture_index], PositionTransform(particle_manager[(int)ParticleType.ICE_SPARK].particle[i].position), frame, particle_manager[(int)ParticleType.ICE_SPARK].particle[i].color, particle_manager[(int)ParticleType.ICE_SPARK].particle[i].rotation, center, ScaleTransform(particle_manager[(int)ParticleType.ICE_SPARK].particle[i].scale), SpriteEffects.None, 0);
                 }
             }
-            for (int p = 0; p < particle_manager[(int)ParticleType.ICE_STREAK].MAX_PARTICLES; p++) {
-                if (particle_manager[(int)ParticleType.ICE_STREAK].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.ICE_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.ICE_STREAK].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.ICE_STREAK].particle[p].color, particle_manager[(int)ParticleType.ICE_STREAK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.ICE_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.ICE_STREAK].particle[p].scale), particle_manager[(int)ParticleType.ICE_STREAK].particle[p].sprite_fx, 0);
+            for (int p = 0; p < particle_manager[(int)ParticleType.COLD_STREAK].MAX_PARTICLES; p++) {
+                if (particle_manager[(int)ParticleType.COLD_STREAK].particle[p].alive) {
+                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.COLD_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].color, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.COLD_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].scale), particle_manager[(int)ParticleType.COLD_STREAK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2690,14 +2695,14 @@ namespace Fireball {
             Rectangle frame = Rectangle.Empty;
             frame.Height = 64;
             frame.Width = 64;
-            Vector2 center = texture_centers[particle_manager[(int)ParticleType.ICE_SHARD].texture_index];
+            Vector2 center = texture_centers[particle_manager[(int)ParticleType.ICE_SPARK].texture_index];
             center.X = 32;
 
-            for (int i = 0; i < particle_manager[(int)ParticleType.ICE_SHARD].MAX_PARTICLES; i++) {
-                if (particle_manager[(int)ParticleType.ICE_SHARD].particle[i].alive) {
-                    frame.X = 64 * particle_manager[(int)ParticleType.ICE_SHARD].particle[i].frame;
+            for (int i = 0; i < particle_manager[(int)ParticleType.ICE_SPARK].MAX_PARTICLES; i++) {
+                if (particle_manager[(int)ParticleType.ICE_SPARK].particle[i].alive) {
+                    frame.X = 64 * particle_manager[(int)ParticleType.ICE_SPARK].particle[i].frame;
 
-                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.ICE_SHARD].texture_index + 1], PositionTransform(particle_manager[(int)ParticleType.ICE_SHARD].particle[i].position), frame, particle_manager[(int)ParticleType.ICE_SHARD].particle[i].color, particle_manager[(int)ParticleType.ICE_SHARD].particle[i].rotation, center, ScaleTransform(particle_manager[(int)ParticleType.ICE_SHARD].particle[i].scale), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.ICE_SPARK].texture_index + 1], PositionTransform(particle_manager[(int)ParticleType.ICE_SPARK].particle[i].position), frame, particle_manager[(int)ParticleType.ICE_SPARK].particle[i].color, particle_manager[(int)ParticleType.ICE_SPARK].particle[i].rotation, center, ScaleTransform(particle_manager[(int)ParticleType.ICE_SPARK].particle[i].scale), SpriteEffects.None, 0);
                 }
             }
         }
@@ -2714,25 +2719,25 @@ namespace Fireball {
         private void DrawParticlesPlayer() {
             Vector2 pos = player_manager.player[0].position;
 
-            for (int p = 0; p < particle_manager[(int)ParticleType.PLAYER].MAX_PARTICLES; p++) {
-                if (particle_manager[(int)ParticleType.PLAYER].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.PLAYER].texture_index], PositionTransform(pos + particle_manager[(int)ParticleType.PLAYER].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.PLAYER].particle[p].color, particle_manager[(int)ParticleType.PLAYER].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.PLAYER].texture_index], ScaleTransform(particle_manager[(int)ParticleType.PLAYER].particle[p].scale), particle_manager[(int)ParticleType.PLAYER].particle[p].sprite_fx, 0);
+            for (int p = 0; p < particle_manager[(int)ParticleType.PLAYER_SPARK].MAX_PARTICLES; p++) {
+                if (particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].alive) {
+                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], PositionTransform(pos + particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].color, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].scale), particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].sprite_fx, 0);
                 }
             }
         }
 
         private void DrawParticlesRings() {
-            for (int p = 0; p < particle_manager[(int)ParticleType.RING_TRAIL].MAX_PARTICLES; p++) {
-                if (particle_manager[(int)ParticleType.RING_TRAIL].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.RING_TRAIL].texture_index], PositionTransform(particle_manager[(int)ParticleType.RING_TRAIL].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.RING_TRAIL].particle[p].color, particle_manager[(int)ParticleType.RING_TRAIL].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.RING_TRAIL].texture_index], ScaleTransform(particle_manager[(int)ParticleType.RING_TRAIL].particle[p].scale), SpriteEffects.None, 0);
+            for (int p = 0; p < particle_manager[(int)ParticleType.SLASH].MAX_PARTICLES; p++) {
+                if (particle_manager[(int)ParticleType.SLASH].particle[p].alive) {
+                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.SLASH].texture_index], PositionTransform(particle_manager[(int)ParticleType.SLASH].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.SLASH].particle[p].color, particle_manager[(int)ParticleType.SLASH].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.SLASH].texture_index], ScaleTransform(particle_manager[(int)ParticleType.SLASH].particle[p].scale), SpriteEffects.None, 0);
                 }
             }
-            for (int p = 0; p < particle_manager[(int)ParticleType.WAVE_RINGS].MAX_PARTICLES; p++) {
-                if (particle_manager[(int)ParticleType.WAVE_RINGS].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.WAVE_RINGS].texture_index], PositionTransform(particle_manager[(int)ParticleType.WAVE_RINGS].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.WAVE_RINGS].particle[p].color, particle_manager[(int)ParticleType.WAVE_RINGS].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.WAVE_RINGS].texture_index], ScaleTransform(particle_manager[(int)ParticleType.WAVE_RINGS].particle[p].scale), SpriteEffects.None, 0);
+            for (int p = 0; p < particle_manager[(int)ParticleType.RING].MAX_PARTICLES; p++) {
+                if (particle_manager[(int)ParticleType.RING].particle[p].alive) {
+                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.RING].texture_index], PositionTransform(particle_manager[(int)ParticleType.RING].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.RING].particle[p].color, particle_manager[(int)ParticleType.RING].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.RING].texture_index], ScaleTransform(particle_manager[(int)ParticleType.RING].particle[p].scale), SpriteEffects.None, 0);
                 }
             }
         }
@@ -2810,15 +2815,15 @@ namespace Fireball {
         }
 
         private void DrawRGLogo(Color c) {
-            sprite_batch.Draw(textures[(int)GFX.UI_BRIVOLORS_LOGO], PositionTransform(ARENA_CENTER), null, c, 0f, texture_centers[(int)GFX.UI_BRIVOLORS_LOGO], ScaleTransform(1f), SpriteEffects.None, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.RADIAN_TITLE1], PositionTransform(ARENA_CENTER), null, c, 0f, texture_centers[(int)TextureList.RADIAN_TITLE1], ScaleTransform(1f), SpriteEffects.None, 0f);
         }
 
         private void DrawBGGradient(Color c) {
-            sprite_batch.Draw(textures[(int)GFX.BG_GRADIENT_BACK], PositionTransform(ARENA_CENTER), null, c, bg_rot, texture_centers[(int)GFX.BG_GRADIENT_BACK], ScaleTransform(1.0f), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.BG1], PositionTransform(ARENA_CENTER), null, c, bg_rot, texture_centers[(int)TextureList.BG1], ScaleTransform(1.0f), SpriteEffects.None, 0);
         }
 
         private void DrawCorner(Color c, float x, float y, float s, float rotation) {
-            sprite_batch.Draw(textures[(int)GFX.CORNER], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), null, c, rotation, texture_centers[(int)GFX.CORNER], ScaleTransform(s / 256.0f), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.CORNER_CURVE], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), null, c, rotation, texture_centers[(int)TextureList.CORNER_CURVE], ScaleTransform(s / 256.0f), SpriteEffects.None, 0);
         }
 
         private void DrawEdge(Color c, float x, float y, float s, float h, float rotation) {
@@ -2832,7 +2837,7 @@ namespace Fireball {
             scale_out.X = s / 256f;
             scale_out.Y = h;
 
-            sprite_batch.Draw(textures[(int)GFX.CORNER], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), source_rect, c, rotation, texture_centers[(int)GFX.CORNER], ScaleTransform(scale_out), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.CORNER_CURVE], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), source_rect, c, rotation, texture_centers[(int)TextureList.CORNER_CURVE], ScaleTransform(scale_out), SpriteEffects.None, 0);
         }
 
         private void DrawLineLR(Color c, float x1, float x2, float y, float w) {
@@ -2844,7 +2849,7 @@ namespace Fireball {
             l_scale.X = (Math.Abs(x1 - x2) / 128.0f);
             l_scale.Y = w / 128f;
 
-            sprite_batch.Draw(textures[(int)GFX.BOX], PositionTransform(l_center), null, c, 0.0f, texture_centers[(int)GFX.BOX], ScaleTransform(l_scale), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.BOX], PositionTransform(l_center), null, c, 0.0f, texture_centers[(int)TextureList.BOX], ScaleTransform(l_scale), SpriteEffects.None, 0);
         }
 
         private void DrawLineUD(Color c, float x, float y1, float y2, float w) {
@@ -2856,46 +2861,46 @@ namespace Fireball {
             l_scale.Y = (Math.Abs(y1 - y2) / 128.0f);
             l_scale.X = w / 128f;
 
-            sprite_batch.Draw(textures[(int)GFX.BOX], PositionTransform(l_center), null, c, 0.0f, texture_centers[(int)GFX.BOX], ScaleTransform(l_scale), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.BOX], PositionTransform(l_center), null, c, 0.0f, texture_centers[(int)TextureList.BOX], ScaleTransform(l_scale), SpriteEffects.None, 0);
         }
 
         private void DrawBox(Color c, float x, float y, float w, float h) {
-            sprite_batch.Draw(textures[(int)GFX.BOX], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), null, c, 0.0f, texture_centers[(int)GFX.BOX], ScaleTransform((Vector2.UnitX * (w / 128.0f)) + (Vector2.UnitY * (h / 128.0f))), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.BOX], PositionTransform((Vector2.UnitX * x) + (Vector2.UnitY * y)), null, c, 0.0f, texture_centers[(int)TextureList.BOX], ScaleTransform((Vector2.UnitX * (w / 128.0f)) + (Vector2.UnitY * (h / 128.0f))), SpriteEffects.None, 0);
         }
 
         public void DrawBoxSize(Color c, Vector2 v1, float sx, float sy, float alpha_mod, float alpha) {
             Vector2 size = (Vector2.UnitX * sx) + (Vector2.UnitY * sy);
             c.A = (byte)(alpha * alpha_mod);
 
-            sprite_batch.Draw(textures[(int)GFX.BOX], PositionTransform(v1), null, c, 0.0f, texture_centers[(int)GFX.BOX], ScaleTransform(size / 64f), SpriteEffects.None, 0);
+            sprite_batch.Draw(textures[(int)TextureList.BOX], PositionTransform(v1), null, c, 0.0f, texture_centers[(int)TextureList.BOX], ScaleTransform(size / 64f), SpriteEffects.None, 0);
         }
 
         public void DrawBoxGradientUpSize(Color c, float x, float y, float sx, float sy) {
             Vector2 pos = (Vector2.UnitX * x) + (Vector2.UnitY * y);
             Vector2 size = (Vector2.UnitX * sx) + (Vector2.UnitY * sy);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(pos), null, c, 0.0f, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 128f), SpriteEffects.None, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(pos), null, c, 0.0f, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 128f), SpriteEffects.None, 0f);
         }
 
         public void DrawBoxGradientDownSize(Color c, float x, float y, float sx, float sy) {
             Vector2 pos = (Vector2.UnitX * x) + (Vector2.UnitY * y);
             Vector2 size = (Vector2.UnitX * sx) + (Vector2.UnitY * sy);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(pos), null, c, 0.0f, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 128f), SpriteEffects.FlipVertically, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(pos), null, c, 0.0f, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 128f), SpriteEffects.FlipVertically, 0f);
         }
 
         public void DrawBoxGradientLeftSize(Color c, float x, float y, float sx, float sy) {
             Vector2 pos = (Vector2.UnitX * x) + (Vector2.UnitY * y);
             Vector2 size = (Vector2.UnitX * sy) + (Vector2.UnitY * sx);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(pos), null, c, DEGREES_90, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 128f), SpriteEffects.None, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(pos), null, c, DEGREES_90, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 128f), SpriteEffects.None, 0f);
         }
 
         public void DrawBoxGradientRightSize(Color c, float x, float y, float sx, float sy) {
             Vector2 pos = (Vector2.UnitX * x) + (Vector2.UnitY * y);
             Vector2 size = (Vector2.UnitX * sy) + (Vector2.UnitY * sx);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(pos), null, c, DEGREES_90, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 128f), SpriteEffects.FlipVertically, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(pos), null, c, DEGREES_90, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 128f), SpriteEffects.FlipVertically, 0f);
         }
 
         public void DrawBoxGradientUpCorners(Color c, Vector2 v1, Vector2 v2, float alpha_mod, float alpha) {
@@ -2903,7 +2908,7 @@ namespace Fireball {
             Vector2 center = v1 + size;
             c.A = (byte)(alpha * alpha_mod);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(center), null, c, 0.0f, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 64f), SpriteEffects.None, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(center), null, c, 0.0f, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 64f), SpriteEffects.None, 0f);
         }
 
         public void DrawBoxGradientDownCorners(Color c, Vector2 v1, Vector2 v2, float alpha_mod, float alpha) {
@@ -2911,7 +2916,7 @@ namespace Fireball {
             Vector2 center = v1 + size;
             c.A = (byte)(alpha * alpha_mod);
 
-            sprite_batch.Draw(textures[(int)GFX.UI_BOX_GRADIENT_THIN], PositionTransform(center), null, c, 0.0f, texture_centers[(int)GFX.UI_BOX_GRADIENT_THIN], ScaleTransform(size / 64f), SpriteEffects.FlipVertically, 0f);
+            sprite_batch.Draw(textures[(int)TextureList.GRADIENT_BOX3], PositionTransform(center), null, c, 0.0f, texture_centers[(int)TextureList.GRADIENT_BOX3], ScaleTransform(size / 64f), SpriteEffects.FlipVertically, 0f);
         }
 
         public void DrawStringLarge(string s, Vector2 pos, float scale, StringOffset so, Color c, float alpha) {

@@ -511,10 +511,10 @@ namespace Fireball
         {
             Color temp = game.C_blue2;
             temp.A = (byte)(224 * alpha * fade);
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               1.5f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_orange5, game.C_orange6, anim_state2 * 0.5f);
@@ -525,10 +525,10 @@ namespace Fireball
             pos = pos + Vector2.UnitY * 280.0f;
             temp = game.C_blue2;
             temp.A = (byte)(224 * alpha * fade);
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               1.5f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_blue5, game.C_blue6, anim_state2 * 0.5f);
@@ -618,10 +618,10 @@ namespace Fireball
         {
             Color temp = game.C_blue2;
             temp.A = (byte)(224 * alpha * fade);
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               1.5f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_orange5, game.C_orange6, anim_state2 * 0.5f);
@@ -679,14 +679,14 @@ namespace Fireball
 
             if (game.challenge > -1)
             {
-                game.sprite_batch.Draw(game.textures[BrivoLor.timer],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_8],
      game.PositionTransform(position + v),
-     null, temp2, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.timer],
+     null, temp2, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_8],
      game.ScaleTransform(1.0f), SpriteEffects.None, 0.0f);
 
-                game.sprite_batch.Draw(game.textures[BrivoLor.timer2],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_8_B],
                  game.PositionTransform(position + v),
-                 null, temp, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.timer2],
+                 null, temp, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_8_B],
                  game.ScaleTransform(1.0f), SpriteEffects.None, 0.0f);
 
                 string temp_string = game.FloatToStringTime(game.c_timer);
@@ -707,14 +707,14 @@ namespace Fireball
             }
             else
             {
-                game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
      game.PositionTransform(position + v),
-     null, temp2, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+     null, temp2, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
      game.ScaleTransform(0.9f), SpriteEffects.None, 0.0f);
 
-                game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle2],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4_B],
                  game.PositionTransform(position + v),
-                 null, temp, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle2],
+                 null, temp, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4_B],
                  game.ScaleTransform(0.9f), SpriteEffects.None, 0.0f);
 
                 temp = Color.Lerp(game.C_blue3, game.C_orange4, game.score_recent_fade + anim_state4);
@@ -751,14 +751,14 @@ namespace Fireball
             temp2 = game.C_blue1;
 
             v = Vector2.UnitY * 590.0f;
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
                 game.PositionTransform(position + v),
-                null, temp2, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+                null, temp2, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
                 game.ScaleTransform(1.5f), SpriteEffects.None, 0.0f);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle2],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4_B],
                 game.PositionTransform(position + v),
-                null, temp, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle2],
+                null, temp, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4_B],
                 game.ScaleTransform(1.5f), SpriteEffects.None, 0.0f);
 
             temp = game.C_blue3;
@@ -823,9 +823,9 @@ namespace Fireball
         {
             Color temp = Color.Lerp(game.C_blue3, game.C_orange4, anim_state4);
             temp.A = (byte)(alpha * 224);
-            game.sprite_batch.Draw(game.textures[BrivoLor.boost_meter],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_32],
                 position,
-                null, temp, (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.boost_meter],
+                null, temp, (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_32],
                 0.5f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_orange4, game.C_orange5, anim_state2);
@@ -843,9 +843,9 @@ namespace Fireball
 
             temp.A = (byte)(alpha * 255);
             Vector2 v = 0.09f * Vector2.UnitY + 3.865f * anim_state3 * Vector2.UnitX;
-            game.sprite_batch.Draw(game.textures[BrivoLor.boost_meter_2],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.BOX],
                  position - (1.0f - anim_state3) * 248.0f * Vector2.UnitX,
-                null, temp, 0.0f, game.texture_centers[BrivoLor.boost_meter_2],
+                null, temp, 0.0f, game.texture_centers[(int)TextureList.BOX],
                 v, SpriteEffects.None, 0.0f);
 
             game.sprite_batch.Draw(game.textures[5],
@@ -956,10 +956,10 @@ namespace Fireball
         {
             Color temp = game.C_blue2h;
             temp.A = (byte)( alpha * 224 );
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               0.6f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_yellow6, game.C_white6, anim_state2 * 0.5f);       
@@ -971,10 +971,10 @@ namespace Fireball
         {
             Color temp = game.C_blue2h;
             temp.A = (byte)(alpha * (fade == true ? 64 : 224));
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               0.6f, SpriteEffects.None, 0.0f);
 
             Color temp2;
@@ -991,10 +991,10 @@ namespace Fireball
             temp.A = (byte)(alpha * 255);
             if (highlight == true)
             {
-                game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle2],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4_B],
                   pos,
                   null, temp,
-                  (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle2],
+                  (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4_B],
                   0.6f, SpriteEffects.None, 0.0f);
             }
 
@@ -1012,10 +1012,10 @@ namespace Fireball
         {
             Color temp = game.C_blue2h;
             temp.A = (byte)(alpha * (fade == true ? 64 : 224));
-            game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
               pos,
               null, temp,
-              (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle],
+              (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
               0.9f, SpriteEffects.None, 0.0f);
 
 
@@ -1033,10 +1033,10 @@ namespace Fireball
             temp.A = (byte)(alpha * 255);
             if (highlight == true)
             {
-                game.sprite_batch.Draw(game.textures[BrivoLor.white_rectangle2],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4_B],
                   pos,
                   null, temp,
-                  (float)Math.PI * 0.5f, game.texture_centers[BrivoLor.white_rectangle2],
+                  (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4_B],
                   0.9f, SpriteEffects.None, 0.0f);
 
                temp = Color.Lerp(game.C_yellow5, game.C_white5, anim_state2 * 0.5f);
@@ -1097,7 +1097,7 @@ namespace Fireball
         public void DrawMainMenu()
         {
             Color temp = game.C_blue2h;
-            if (game.menu_state != MenuState.Play)
+            if (game.menu_state != 0)
             {
                 temp.A = (byte)(alpha * 224);
                 game.sprite_batch.Draw(game.textures[55],
@@ -1271,23 +1271,23 @@ namespace Fireball
         {
             Color temp = game.C_blue4;
             temp.A = (byte)(alpha * 224);
-            game.sprite_batch.Draw(game.textures[BrivoLor.black_ball],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_CIRCLE],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.black_ball],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.GRADIENT_CIRCLE],
               0.75f, SpriteEffects.None, 0.0f);
 
             
             temp.A = (byte)(alpha * 128);
-            game.sprite_batch.Draw(game.textures[BrivoLor.big_ball],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_RING],
              position,
-             null, temp, 0.0f, game.texture_centers[BrivoLor.big_ball],
+             null, temp, 0.0f, game.texture_centers[(int)TextureList.GRADIENT_RING],
              0.785f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_blue4, game.C_blue5, 0.6f + 0.4f * anim_state2);
             temp.A = (byte)(alpha * 255);
-            game.sprite_batch.Draw(game.textures[BrivoLor.small_ball],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.CIRCLE_LO],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.small_ball],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.CIRCLE_LO],
               0.8f, SpriteEffects.None, 0.0f);              
         }
 
@@ -1295,31 +1295,31 @@ namespace Fireball
         {
             Color temp = Color.Lerp(game.C_yellow5, game.C_orange5, anim_state2 * 0.5f);
             temp.A = (byte)(alpha * 255);
-            game.sprite_batch.Draw(game.textures[BrivoLor.fireball_yellow],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.FIREBALL],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.fireball_yellow],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.FIREBALL],
               1.00f, SpriteEffects.None, 0.0f);
 
             temp = game.C_orange3;
             temp.A = (byte)(alpha * 255);
-            game.sprite_batch.Draw(game.textures[BrivoLor.fireball_orange],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.FIREBALL2],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.fireball_orange],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.FIREBALL2],
               1.00f, SpriteEffects.None, 0.0f);
 
             temp = game.C_red3;
             temp.A = (byte)(alpha * 255);
-            game.sprite_batch.Draw(game.textures[BrivoLor.fireball_red],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.FIREBALL3],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.fireball_red],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.FIREBALL3],
               1.00f, SpriteEffects.None, 0.0f);
 
             temp = Color.Lerp(game.C_orange4, game.C_yellow5, 0.1f + anim_state2 * 0.5f);
             temp.A = (byte)(alpha * 160);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.fireball_glow],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.FIREBALL4],
               position,
-              null, temp, 0.0f, game.texture_centers[BrivoLor.fireball_glow],
+              null, temp, 0.0f, game.texture_centers[(int)TextureList.FIREBALL4],
               1.00f, SpriteEffects.None, 0.0f);             
         }
 
@@ -1638,9 +1638,9 @@ namespace Fireball
             Vector2 v3 = v1 + v;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_up],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
               v3, null, c, 0,
-              game.texture_centers[BrivoLor.gradient_up], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1650,9 +1650,9 @@ namespace Fireball
             Vector2 v3 = v1;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_up],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
               v3, null, c, 0,
-              game.texture_centers[BrivoLor.gradient_up], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1665,9 +1665,9 @@ namespace Fireball
             v.Y = temp;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_up],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
               v3, null, c, (float)(Math.PI) * 0.5f,
-              game.texture_centers[BrivoLor.gradient_up], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1680,9 +1680,9 @@ namespace Fireball
             v.Y = temp;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_up],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
               v3, null, c, (float)(Math.PI) * 0.5f,
-              game.texture_centers[BrivoLor.gradient_up], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1692,9 +1692,9 @@ namespace Fireball
             Vector2 v3 = v1 + v;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_rev],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX2],
               v3, null, c, 0,
-              game.texture_centers[BrivoLor.gradient_rev], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX2], v * 0.015625f,
               SpriteEffects.FlipVertically, 0.0f);
         }
 
@@ -1704,9 +1704,9 @@ namespace Fireball
             Vector2 v3 = v1 + v;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_rev],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX2],
               v3, null, c, 0,
-              game.texture_centers[BrivoLor.gradient_rev], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX2], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1719,9 +1719,9 @@ namespace Fireball
             v.Y = temp;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_rev],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX2],
               v3, null, c, (float)(Math.PI) * 0.5f,
-              game.texture_centers[BrivoLor.gradient_rev], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX2], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1734,9 +1734,9 @@ namespace Fireball
             v.Y = temp;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[BrivoLor.gradient_rev],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX2],
               v3, null, c, (float)(Math.PI) * 0.5f,
-              game.texture_centers[BrivoLor.gradient_rev], v * 0.015625f,
+              game.texture_centers[(int)TextureList.GRADIENT_BOX2], v * 0.015625f,
               SpriteEffects.FlipVertically, 0.0f);
         }
 
@@ -1757,9 +1757,9 @@ namespace Fireball
                 v = pos + game.AngleToVector(angle) * radius;
                 angle = angle + (float)(Math.PI) * 0.5f;
 
-                game.sprite_batch.Draw(game.textures[BrivoLor.circle_segment],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.CIRCLE_HI],
                    v, null, c, angle,
-                   game.texture_centers[BrivoLor.circle_segment],
+                   game.texture_centers[(int)TextureList.CIRCLE_HI],
                    scale,
                    SpriteEffects.None, 0.0f);
             }

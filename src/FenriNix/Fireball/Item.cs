@@ -6,11 +6,9 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Fireball
 {
-    public enum ItemType { SUPERSPARK, SPARK, BLACKHOLE };
 
     public class Item : EntityBase
     {

@@ -15,7 +15,7 @@ namespace Fireball
         COMBO_METER2,
         PAUSE_MENU,
         LEVEL_UP,
-        RALVELIA,
+        BRIVOLORS,
         FIREBALL,
         MAIN_MENU,
         JUST_TEXT,

@@ -117,7 +117,7 @@ namespace Fireball {
 						l = Math.Max( l, x );
 						r = Math.Max( r, y );
 						
-						shake_time[a] = shake_time[a] + BrivoLor.ELAPSED_TIME;
+						shake_time[a] = shake_time[a] + BrivoLor.FRAMETIME;
 					}
 					else {
 						shake_active[a] = false;
@@ -209,17 +209,17 @@ namespace Fireball {
 
 		public void Destroy() {
 			alive = false;
-			game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 60,
+			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
 																					game.C_orange5, game.C_yellow5, 0f,   1.5f,	0.08f, 0.09f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	5f  );
-			game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 60,
+			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
 																					game.C_orange4, game.C_yellow5, 2f,   3f,	0.08f, 0.09f,	-0.0012f, -0.001f,	0.3f, 0.4f,	boost_quick_out,	15f  );
-			game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 60,
+			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
 																					game.C_orange5, game.C_yellow5, 4f,   5.5f,	0.05f, 0.06f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	25f  );
-			game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosionOffset( position, 25,
+			game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, 25,
 																					game.C_red4, game.C_yellow5, 1.5f,  2f,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.45f,	15f  );
 
-			game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.02f, 0.025f,	0.8f, boost_quick_out, 1.1f );
-			game.particle_manager[(int)Particle_Type.EXPLTEXT_DARK].CreateSimpleExplosion( position, 1,	game.C_orange5, game.C_yellow5,	0.2f, 0.02f, 0.025f,	0.4f, 0.5f, 0.6f );
+			game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.02f, 0.025f,	0.8f, boost_quick_out, 1.1f );
+			game.particle_manager[(int)ParticleType.SLASH].CreateSimpleExplosion( position, 1,	game.C_orange5, game.C_yellow5,	0.2f, 0.02f, 0.025f,	0.4f, 0.5f, 0.6f );
 
 			PlayShake( VibrationType.PLAYER_DEATH, 1f, false );
 			game.camera.PlayShake( CameraShakeType.BIG_EXPLOSION, 1f, true );
@@ -235,19 +235,19 @@ namespace Fireball {
 				damage_timer = 0;
 				if( alpha > 0 ) {
 					float a = alpha * 2;
-					game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosionOffset( position, 2,
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, 2,
 																							game.C_red3, game.C_red4, 1 + a,  1.5f + a,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.25f,	8f * a  );
-					game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 4,
+					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 4,
 																							game.C_orange5, game.C_yellow5, 0.5f + a,   1 + a * 2,	0.04f, 0.05f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	12f * a  );
 				}
-				alpha = Math.Min( 1f, alpha + BrivoLor.ELAPSED_TIME * 2f );
+				alpha = Math.Min( 1f, alpha + BrivoLor.FRAMETIME * 2f );
 				if( alpha == 1f ) {
-					game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES,
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES,
 																							game.C_orange4, game.C_yellow5, 0.5f,  1f,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.3f,	5f  );
-					game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.01f, 0.012f,	0.8f, boost_quick_out, 1f );
-					game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 50,
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.01f, 0.012f,	0.8f, boost_quick_out, 1f );
+					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 50,
 																							game.C_orange5, game.C_yellow5, 0f,   1f,	0.04f, 0.05f,	-0.001f, -0.0008f,	0.3f, 0.4f,	0.8f,	10f  );
-					game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 50,
+					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 50,
 																							game.C_orange4, game.C_yellow5, 1.5f,   2f,	0.06f, 0.07f,	-0.0012f, -0.001f,	0.3f, 0.4f,	0.8f,	15f  );
 					damage_timer = DAMAGE_RECOVER;
 					PlayShake( VibrationType.PLAYER_SHIELD_DOWN, 1f, false );
@@ -257,20 +257,20 @@ namespace Fireball {
 				float a;
 				if( game.frame_counter_2 == 0 ) {
 					a = boosting ? game.RandomRange( 0.21f, 0.23f ) : game.RandomRange( 0.16f, 0.18f );
-					game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosion( position, 1,
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,
 																							game.C_red3, game.C_red4, a, 0.001f, 0.0012f, 0.4f, 0.5f, 0.4f + speed * 0.007f );
 				}
 				else {
-					game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosion3( position, 1,
+					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion3( position, 1,
 																							color2, color2, boost_quick_in, 0.2f, boost_quick_in, 0.11f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	0.7f  );
 				}
-				game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosion3( position, 1,
+				game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion3( position, 1,
 																						color, color2, 0.3f + speed * 0.007f,   1.0f + speed * 0.007f, 0.08f, 0.09f,	-0.0018f, -0.0015f,	 0.5f, 0.6f,	0.8f  );
 				if( boosting ) {
 					float s = speed * 0.015f;
 					scale.Y = scale.Y * boost_quick_out + ( 0.4f +s ) * boost_quick_in;
 					scale2.Y = scale2.Y * boost_quick_out + ( 0.55f +s ) * boost_quick_in;
-					game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, 1, color2, color2, 0.2f, 1f, 0.08f, 0.09f, -0.0018f, -0.0015f, 0.4f, 0.5f, 0.7f, 5f  );
+					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 1, color2, color2, 0.2f, 1f, 0.08f, 0.09f, -0.0018f, -0.0015f, 0.4f, 0.5f, 0.7f, 5f  );
 					PlayShake( VibrationType.WEAPON_FIRE, 0.2f, false );
 				}
 				else {
@@ -278,7 +278,7 @@ namespace Fireball {
 					scale2.Y = scale2.Y * boost_quick_out + 0.055f;
 				}
 
-				damage_timer = Math.Max( 0f, damage_timer - BrivoLor.ELAPSED_TIME );
+				damage_timer = Math.Max( 0f, damage_timer - BrivoLor.FRAMETIME );
 				if( damage_timer > 0f ) {
 					damage_flash = true;
 				}
@@ -296,12 +296,12 @@ namespace Fireball {
 				CollideWithBorders();
 			}
 			if( firing ) {
-				fire_meter = fire_meter - BrivoLor.ELAPSED_TIME * 2f;
+				fire_meter = fire_meter - BrivoLor.FRAMETIME * 2f;
 				if( fire_meter <= 0f ) {
 					firing = false;
 					game.particle_manager[1].CreateSimpleExplosion( fire_pos, 1,
 																							color0, color2,  3f, 0.01f, 0.02f, 1.4f, 1.6f, 0.6f );
-					game.particle_manager[(int)Particle_Type.PLAYER_SPAWN].CreateBGExplosionRot( fire_pos, color, color2, game.RandomRange( 0, MathHelper.TwoPi ), 0f, 1.2f, 1.2f, 3.5f, 3.9f, 1.2f );
+					game.particle_manager[(int)ParticleType.RING].CreateBGExplosionRot( fire_pos, color, color2, game.RandomRange( 0, MathHelper.TwoPi ), 0f, 1.2f, 1.2f, 3.5f, 3.9f, 1.2f );
 					PlayShake( VibrationType.BOSS_DIE, 1f, false );
 					fire_kills = fire_kills + game.CreateExplosion( fire_pos, 650f, 1400f, 2.5f, true, 1 );
 					game.AddCombo( fire_kills );
@@ -320,7 +320,7 @@ namespace Fireball {
 					}
 					else {
 						float s = 0.15f + ( 1f - fire_meter ) * 1f;
-						game.particle_manager[(int)Particle_Type.PLAYER_SPAWN].CreateBGExplosionRot( fire_pos, color0, color2, game.RandomRange( 0, MathHelper.TwoPi ), 0f, s, s, 6f, 6.5f, 1.7f );
+						game.particle_manager[(int)ParticleType.RING].CreateBGExplosionRot( fire_pos, color0, color2, game.RandomRange( 0, MathHelper.TwoPi ), 0f, s, s, 6f, 6.5f, 1.7f );
 					}
 				}
 			}
@@ -414,18 +414,18 @@ namespace Fireball {
 			if( input.Controllers[player_num].ButtonLT > 0 || input.Controllers[player_num].ButtonRT > 0 || input.Controllers[player_num].ButtonA > 0 ) {
 				if( boost_meter > 0 ) {
 					if( !boosting ) {
-						game.particle_manager[(int)Particle_Type.HIT_BIG].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES, 
+						game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES, 
 																								color2, color, 2.5f, 3.5f, 0.08f, 0.09f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	boost_quick_out,	15f  );
 
-						game.particle_manager[(int)Particle_Type.EXPLTEXT].CreateSimpleExplosion( position, 1,
+						game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,
 																								game.C_red3, game.C_red4, 0.2f, 0.01f, 0.015f,	 0.8f, boost_quick_out,	 1.0f  );
 
-						game.particle_manager[(int)Particle_Type.EXPLTEXT_DARK].CreateSimpleExplosion( position, 1,
+						game.particle_manager[(int)ParticleType.SLASH].CreateSimpleExplosion( position, 1,
 																								game.C_orange5, game.C_yellow5, 0.25f, 0.014f, 0.018f,	 2.0f, 2.5f,	 2f  );
 						game.audio.PlayCue( "player_boost" );
 					}
 
-						boost_meter = Math.Max( 0f, boost_meter - BrivoLor.ELAPSED_TIME*(game.practice ? quick_in : 0.2f ));
+						boost_meter = Math.Max( 0f, boost_meter - BrivoLor.FRAMETIME*(game.practice ? quick_in : 0.2f ));
 						boosting = true;
 						AddMotion( game.AngleToVector( rotation + MathHelper.Pi) * ( 0.3f * game.d_player_acc * alpha) );
 				}
@@ -447,7 +447,7 @@ namespace Fireball {
 				game.music_gameplay_offset = ( game.music_gameplay_offset + 2 ) % 3;
 				game.PlayGameplayMusicTrack();
 			}
-			if( input.Controllers[player_num].ButtonStart == 1 && game.sub_state == SubState.PLAY ) {
+			if( input.Controllers[player_num].ButtonStart == 1 && game.sub_state == (int)GameSubState.GAMEPLAY ) {
 				PlayShake( VibrationType.MENU_PRESS, 1f, false );
 				game.audio.PlayCue( "ui_select" );
 				game.paused = true;
