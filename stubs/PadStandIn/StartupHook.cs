@@ -45,16 +45,19 @@ public static unsafe class StartupHook
     {
         string script = Environment.GetEnvironmentVariable("FIREBALL_PAD_SCRIPT");
         if (!string.IsNullOrEmpty(script))
-            foreach (string line in File.ReadAllLines(script))
-            {
-                string[] w = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (w.Length > 0)
-                    steps.Add(Parse(w, line));
-            }
+            Play(File.ReadAllText(script));
         log_path = Environment.GetEnvironmentVariable("FIREBALL_PAD_LOG");
-        if (!string.IsNullOrEmpty(log_path))
+        if (string.IsNullOrEmpty(log_path))
+            log_path = null;
+        else
             File.WriteAllText(log_path, "");
 
+        Attach();
+    }
+
+    // Attaches the pad to MonoGame's SDL; a test calls it again for each game, since a game's Dispose quits SDL.
+    public static void Attach()
+    {
         // the SDL that MonoGame's internal Sdl class loaded (reading the field runs its loader)
         IntPtr sdl = (IntPtr)Type.GetType("Sdl, MonoGame.Framework", true).GetField("NativeLibrary").GetValue(null);
         set_axis = (delegate* unmanaged[Cdecl]<IntPtr, int, short, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualAxis");
@@ -76,6 +79,20 @@ public static unsafe class StartupHook
         joystick = open(attach(&desc));
         Set(15, false);
         Set(16, false);
+    }
+
+    // Plays a script from now on, in place of the rest of the current one (the hook plays FIREBALL_PAD_SCRIPT).
+    public static void Play(string script)
+    {
+        steps.Clear();
+        next_step = 0;
+        busy_until = 0;
+        foreach (string line in script.Split('\n'))
+        {
+            string[] w = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length > 0)
+                steps.Add(Parse(w, line));
+        }
     }
 
     static Action<double> Parse(string[] w, string line)
