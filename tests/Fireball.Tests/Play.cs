@@ -17,6 +17,9 @@ namespace Fireball.Tests
         public static BrivoLor Start()
         {
             EasyStorage.SharedSaveDevice.RootFolder = SaveFolder;
+            // a disposed game shuts OpenAL down but leaves SoundEffect marked initialized: let the next game open it again
+            FieldInfo audio = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            audio.SetValue(null, Enum.ToObject(audio.FieldType, 0));
             BrivoLor game = new BrivoLor();
             StartupHook.Attach();
             Frames(game, 1);

@@ -10,8 +10,10 @@ namespace Fireball {
         private List<TopScoreEntry>[] lists;
         private int list_size;
         private int send_list, send_index; // next transfer record
+        private BrivoLor game;
 
-        public TopScoreListContainer(int list_count, int list_size, Game game) {
+        public TopScoreListContainer(int list_count, int list_size, BrivoLor game) {
+            this.game = game;
             lists = new List<TopScoreEntry>[list_count];
             for (int i = 0; i < list_count; i++) {
                 lists[i] = new List<TopScoreEntry>();
@@ -124,7 +126,9 @@ namespace Fireball {
         public bool readTransferRecord(PacketReader reader) {
             int list = reader.ReadByte();
             TopScoreEntry entry = new TopScoreEntry(reader.ReadString(), reader.ReadInt64(), reader.ReadInt32());
-            return AddEntryRaw(list, entry);
+            if (!AddEntryRaw(list, entry)) return false;
+            game.save_scoreboard = true; // another console's score: the menus save it
+            return true;
         }
 
         private void writeRecord(PacketWriter writer, int list, TopScoreEntry entry) {
