@@ -14,7 +14,7 @@ import struct
 SFX = ["ui_move", "ui_move_minor", "ui_select", "ui_back", "ui_fail",
        "complete_wave", "player_spawn", "player_death", "player_boost",
        "pickup_gold", "pickup_gold_large", "blackhole_spawn", "blackhole_die",
-       "enemy_boss_die", "enemy_hit", "enemy_die", "enemy_large_die",
+       "enemy_boss_die", "enemy_die", "enemy_large_die",
        "bomb_die", "enemy_spawn", "shell_hit"]
 MUSIC = ["fireball_menu", "fireball_waves", "fireball_challenge",
          "fireball_alternate", "fireball_ending"]  # BrivoLor.music_names

@@ -15,7 +15,7 @@ namespace EasyStorage {
         bool Delete(string name);
     }
 
-    public enum SaveDeviceEventResponse { Nothing, Prompt, Force }
+    public enum SaveDeviceEventResponse { Nothing, Force }
 
     public class SaveDeviceEventArgs : EventArgs {
         public SaveDeviceEventResponse Response { get; set; }
@@ -32,7 +32,7 @@ namespace EasyStorage {
 
         // EasyStorage's component is created without a game; MonoGame's GameComponent accepts that.
         public SharedSaveDevice(string containerName) : base(null) {
-            string root = RootFolder ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string root = RootFolder ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             folder = Path.Combine(root, containerName);
         }
 

@@ -31,16 +31,6 @@ namespace Microsoft.Xna.Framework.GamerServices {
         internal SignedInGamerCollection() { }
 
         public SignedInGamer this[PlayerIndex index] { get { return gamers[(int)index]; } }
-
-        public int Count {
-            get {
-                int count = 0;
-                foreach (SignedInGamer gamer in gamers) {
-                    if (gamer != null) count++;
-                }
-                return count;
-            }
-        }
     }
 
     public class GamerPrivileges {

@@ -8,7 +8,7 @@
 //   hold A 1.5           down now, up 1.5 s later; the script goes on at once
 //   stick left 0 1       x y from -1 to 1, y up; stays until changed
 //   trigger right 1      0 to 1; stays until changed
-// Controls: A B X Y Back Guide Start LS RS LB RB DPadUp DPadDown DPadLeft DPadRight LT RT.
+// Controls: A B X Y Back Start LS RS LB RB DPadUp DPadDown DPadLeft DPadRight LT RT.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -28,7 +28,8 @@ public static unsafe class StartupHook
     }
 
     // SDL_GameControllerButton order, then the trigger axes: SDL maps the virtual pad's button i to controller button i
-    static readonly string[] control_names = { "A", "B", "X", "Y", "Back", "Guide", "Start", "LS", "RS", "LB", "RB", "DPadUp", "DPadDown", "DPadLeft", "DPadRight", "LT", "RT" };
+    // (5 is the Guide button, which the game never reads)
+    static readonly string[] control_names = { "A", "B", "X", "Y", "Back", null, "Start", "LS", "RS", "LB", "RB", "DPadUp", "DPadDown", "DPadLeft", "DPadRight", "LT", "RT" };
 
     static IntPtr joystick;
     static delegate* unmanaged[Cdecl]<IntPtr, int, short, int> set_axis;

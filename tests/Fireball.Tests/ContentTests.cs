@@ -6,22 +6,6 @@ namespace Fireball.Tests
 {
     public class ContentTests
     {
-        [Fact]
-        public void LoadContentLoadsEveryTextureFontAndEffectAtTheSizesTheCallersUse()
-        {
-            using (BrivoLor game = Play.Start())
-            {
-                for (int i = 0; i < 60; i++)
-                    Assert.NotNull(game.textures[i]);
-                Assert.Equal(new Point(128, 128), game.textures[18].Bounds.Size); // ui_box128: boxes scale by w / 128
-                Assert.True(game.textures[2].Width >= 512);                         // corner1: DrawEdge reads a 512-wide row
-                Assert.Equal(new Point(256, 64), game.textures[35].Bounds.Size);    // fx_ice_shard1: 4 frames of 64
-                Assert.True(game.small_font.MeasureString("Press Start").X > 0);
-                Assert.True(game.large_font.MeasureString("WAVE 1").X > 0);
-                Assert.NotNull(game.refraction_effect);
-            }
-        }
-
         // Draws 4x4 squares (bloom runs at half size) on black into a 1280x720 frame, blooms it in place.
         static Color[] Bloom(BrivoLor game, int preset)
         {

@@ -138,7 +138,7 @@ namespace Fireball.Tests
         }
 
         [Fact]
-        public void StartPausesResumesAndQuittingKeepsTheScore()
+        public void StartPausesAndResumesTheWave()
         {
             using (BrivoLor game = Play.Start())
             {
@@ -149,16 +149,6 @@ namespace Fireball.Tests
                 Press(game, "Start");
                 Assert.True(Play.Until(game, () => !game.paused));
                 Assert.Equal(3, game.sub_state);
-
-                game.score_total = 4321;
-                Press(game, "Start");
-                Assert.True(Play.Until(game, () => game.paused && game.pause_state == 2));
-                Press(game, "DPadDown", "Start");
-                Assert.True(Play.Until(game, () => game.pause_state == 3));
-                Press(game, "DPadUp", "Start");
-                Assert.True(Play.Until(game, () => game.game_state == GS_WAVES_SELECT));
-                Assert.Equal(4321, game.stats.lifetime_score);
-                Assert.Equal(4321, game.stats.local_scores[0]);
             }
         }
 

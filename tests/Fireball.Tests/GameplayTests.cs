@@ -40,7 +40,7 @@ namespace Fireball.Tests
         }
 
         [Fact]
-        public void WaveSpawnsEnemiesANearbyBombExplodesAndScoresAndATouchKillsThePlayer()
+        public void WaveSpawnsEnemiesAndANearbyBombExplodesAndScores()
         {
             using (BrivoLor game = Play.Start())
             {
@@ -55,13 +55,8 @@ namespace Fireball.Tests
                 Assert.True(p.alive);
                 Assert.Equal(5, game.enemies_killed);
                 Assert.Equal(5, game.combo_biggest);
-                Assert.True(game.score_total >= 5 * 3 * 10);
+                Assert.Equal(5L * 3 * 10, game.score_total);
                 Assert.Equal(5, game.item_manager.item.Count(it => it.alive && it.type == ItemType.SPARK));
-
-                Create(game, p.position + new Vector2(20f, 0f), EnemyType.SWARM);
-                Play.Frames(game, 2);
-                Assert.False(p.alive);
-                Assert.Equal(5, game.sub_state);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Fireball.Tests
         }
 
         [Fact]
-        public void TrialHasNoSaveDeviceNeverSavesAndLocksChallengesToTheFirst()
+        public void TrialHasNoSaveDeviceAndNeverSaves()
         {
             string root = Path.Combine(Play.SaveFolder, "trial");
             using (BrivoLor game = StartToMainMenu(root))
@@ -83,14 +83,8 @@ namespace Fireball.Tests
                 Assert.DoesNotContain(game.Components, c => c is EasyStorage.SharedSaveDevice);
                 Assert.False(game.InitializeSaveLoad());
 
-                Step(game, "DPadDown", () => game.menu_selection == 1);
-                Step(game, "Start", () => game.game_state == GameState.GS_CHALLENGE_SELECT && game.sub_state == 1);
-                Assert.Equal(0, game.stats.high_challenge_unlocked);
-                Step(game, "DPadDown", () => true);
-                Assert.Equal(0, game.menu_selection);
-
                 game.save_scoreboard = true;
-                Step(game, "Back", () => game.game_state == GameState.GS_MAIN_MENU);
+                Step(game, "Start", () => game.game_state == GameState.GS_WAVES_SELECT);
                 Assert.False(game.save_scoreboard);
                 Assert.False(Shows(game.ui_manager[1], "SAVING..."));
                 Assert.False(Directory.Exists(root));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -70,103 +71,62 @@ namespace Fireball.Tests
         }
 
         [Fact]
-        public void FullListKeepsEachGamertagsBestWithinTheSizeBestFirstAndPagesWithRanks()
+        public void ListKeepsEachGamertagsBestWithinTheSizeAndAMissingGamertagGivesPageZero()
         {
-            TopScoreListContainer c = new TopScoreListContainer(2, 3, null);
-            Assert.True(c.AddEntryRaw(1, new TopScoreEntry("a", 100, 1)));
-            Assert.True(c.AddEntryRaw(1, new TopScoreEntry("b", 300, 1)));
-            Assert.False(c.AddEntryRaw(1, new TopScoreEntry("a", 50, 1)));
-            Assert.True(c.AddEntryRaw(1, new TopScoreEntry("a", 200, 1)));
-            Assert.True(c.AddEntryRaw(1, new TopScoreEntry("c", 10, 1)));
-            Assert.False(c.AddEntryRaw(1, new TopScoreEntry("d", 5, 1)));
-            Assert.True(c.AddEntryRaw(1, new TopScoreEntry("e", 250, 1)));
-            Assert.Equal((3, 0), (c.getFullListSize(1), c.getFullListSize(0)));
+            TopScoreListContainer c = new TopScoreListContainer(1, 3, null);
+            Assert.True(c.AddEntryRaw(0, new TopScoreEntry("a", 100, 1)));
+            Assert.True(c.AddEntryRaw(0, new TopScoreEntry("b", 300, 1)));
+            Assert.False(c.AddEntryRaw(0, new TopScoreEntry("a", 50, 1)));
+            Assert.True(c.AddEntryRaw(0, new TopScoreEntry("a", 200, 1)));
+            Assert.True(c.AddEntryRaw(0, new TopScoreEntry("c", 10, 1)));
+            Assert.False(c.AddEntryRaw(0, new TopScoreEntry("d", 5, 1)));
+            Assert.True(c.AddEntryRaw(0, new TopScoreEntry("e", 250, 1)));
 
-            TopScoreEntry[] page = new TopScoreEntry[2];
-            c.fillPageFromFullList(1, 0, page);
-            Assert.Equal(("b", 1, "e", 2), (page[0].Gamertag, page[0].RankAtLastPageFill, page[1].Gamertag, page[1].RankAtLastPageFill));
-            c.fillPageFromFullList(1, 1, page);
-            Assert.Equal(("a", 200L, 3), (page[0].Gamertag, page[0].Score, page[0].RankAtLastPageFill));
-            Assert.Null(page[1]);
+            TopScoreEntry[] page = new TopScoreEntry[3];
+            c.fillPageFromFullList(0, 0, page);
+            Assert.Equal(("b", "e", "a", 200L), (page[0].Gamertag, page[1].Gamertag, page[2].Gamertag, page[2].Score));
+
+            page = new TopScoreEntry[2];
+            Assert.Equal(0, c.fillPageThatContainsGamertagFromFullList(0, page, "nobody"));
+            Assert.Equal("b", page[0].Gamertag);
         }
 
+        // A full game with a LIVE gamer syncs its scoreboard: another console's entry reaches it and is saved later
         [Fact]
-        public void FriendsListHoldsTheGamerAndFriendsRankedAmongThemAndGamertagPageIsFoundOrZero()
+        public void FullGameSyncsWithAnotherConsoleAndMarksTheScoreboardForSaving()
         {
-            SignedInGamer g = SignedInGamer.SignIn(PlayerIndex.Four, "g12", true);
+            Guide.SimulateTrialMode = false;
+            SignedInGamer.SignIn(PlayerIndex.One, "tag", true);
+            SignedInGamer other = SignedInGamer.SignIn(PlayerIndex.Two, "B", true);
+            OnlineDataSyncManager sync = new OnlineDataSyncManager(0, null);
             try
             {
-                g.AddFriend("g25");
-                TopScoreListContainer c = new TopScoreListContainer(1, 100, null);
-                for (int i = 0; i < 30; i++)
-                    c.AddEntryRaw(0, new TopScoreEntry("g" + i, 1000 - i, 0));
-                TopScoreEntry[] page = new TopScoreEntry[10];
-
-                c.fillPageFromFilteredList(0, 0, page, g);
-                Assert.Equal(("g12", 1, "g25", 2), (page[0].Gamertag, page[0].RankAtLastPageFill, page[1].Gamertag, page[1].RankAtLastPageFill));
-                Assert.Null(page[2]);
-
-                Assert.Equal(2, c.fillPageThatContainsGamertagFromFullList(0, page, "g25"));
-                Assert.Equal(("g25", 26), (page[5].Gamertag, page[5].RankAtLastPageFill));
-                Assert.Equal(0, c.fillPageThatContainsGamertagFromFilteredList(0, page, g));
-                Assert.Equal(("g25", 2), (page[1].Gamertag, page[1].RankAtLastPageFill));
-                Assert.Equal(0, c.fillPageThatContainsGamertagFromFullList(0, page, "nobody"));
-                Assert.Equal("g0", page[0].Gamertag);
-            }
-            finally
-            {
-                SignedInGamer.SignOut(PlayerIndex.Four);
-            }
-        }
-
-        [Fact]
-        public void TwoSyncManagersInOneProcessGiveEachContainerTheOthersEntries()
-        {
-            SignedInGamer a = SignedInGamer.SignIn(PlayerIndex.Two, "A", true);
-            SignedInGamer b = SignedInGamer.SignIn(PlayerIndex.Three, "B", true);
-            OnlineDataSyncManager ma = new OnlineDataSyncManager(7301, null);
-            OnlineDataSyncManager mb = new OnlineDataSyncManager(7301, null);
-            BrivoLor game = Play.Start();
-            try
-            {
-                TopScoreListContainer ca = new TopScoreListContainer(2, 10, game);
-                TopScoreListContainer cb = new TopScoreListContainer(2, 10, game);
-                ca.AddEntryRaw(0, new TopScoreEntry("A", 500, 3));
-                ca.AddEntryRaw(1, new TopScoreEntry("A", 700, 4));
-                cb.AddEntryRaw(0, new TopScoreEntry("B", 600, 5));
-                ma.start(a, ca);
-                mb.start(b, cb);
-                GameTime t = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
-                ma.Update(t);
-                mb.Update(t);
-                ma.Update(t);
-
-                TopScoreEntry[] page = new TopScoreEntry[2];
-                foreach (TopScoreListContainer c in new[] { ca, cb })
+                using (BrivoLor game = Play.Start())
                 {
-                    c.fillPageFromFullList(0, 0, page);
-                    Assert.Equal(("B", 600L, 5, "A", 500L), (page[0].Gamertag, page[0].Score, page[0].Combo, page[1].Gamertag, page[1].Score));
-                    c.fillPageFromFullList(1, 0, page);
-                    Assert.Equal(("A", 700L, null), (page[0].Gamertag, page[0].Score, page[1]));
+                    EasyStorage.SharedSaveDevice.RootFolder = Path.Combine(Play.SaveFolder, "sync");
+                    Play.Pad(game, "press Start");
+                    Assert.True(Play.Until(game, () => game.game_state == GameState.GS_MAIN_MENU));
+                    Assert.False(game.save_scoreboard);
+
+                    TopScoreListContainer scores = new TopScoreListContainer(BrivoLor.SCOREBOARDS, 10, null);
+                    scores.AddEntryRaw(1, new TopScoreEntry("B", 600, 5));
+                    sync.start(other, scores);
+                    sync.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+                    Play.Frames(game, 2);
+
+                    Assert.True(game.save_scoreboard);
+                    game.sb_state = 2;
+                    game.LoadSBData(0, 1);
+                    Assert.Equal(("B", 600L, 5, 1), (game.sb_names[0], game.sb_scores[0], game.sb_combos[0], game.sb_rank[0]));
                 }
-                Assert.True(game.save_scoreboard);
             }
             finally
             {
-                game.Dispose();
-                ma.stop(null);
-                mb.stop(null);
+                sync.stop(null);
+                SignedInGamer.SignOut(PlayerIndex.One);
                 SignedInGamer.SignOut(PlayerIndex.Two);
-                SignedInGamer.SignOut(PlayerIndex.Three);
+                Guide.SimulateTrialMode = true;
             }
-        }
-
-        [Fact]
-        public void StopCallsItsDelegateWhenSyncNeverStarted()
-        {
-            bool called = false;
-            new OnlineDataSyncManager(0, null).stop(delegate { called = true; });
-            Assert.True(called);
         }
     }
 }

@@ -6,5 +6,5 @@ set -e
 cd "$(dirname "$0")/../.."
 dotnet tool restore
 DOTNET_ROLL_FORWARD=Major dotnet mgcb /platform:DesktopGL /outputDir:"$PWD/Content" /intermediateDir:"${TMPDIR:-/tmp}/mgcb-fonts" \
-    /workingDir:"$PWD/tools/fonts" /importer:FontDescriptionImporter /processor:FontDescriptionProcessor \
+    /workingDir:"$PWD/tools/fonts" /importer:FontDescriptionImporter /processor:FontDescriptionProcessor /processorParam:PremultiplyAlpha=False \
     /build:SmallFont.spritefont /build:LargeFont.spritefont
