@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -124,6 +125,24 @@ namespace Fireball.Tests
                     Assert.Equal(n, game.combo_biggest);
                     Assert.Equal(n == 50 ? 1 : 0, game.item_manager.CurrentPowerups(ItemType.SUPERSPARK));
                 }
+            }
+        }
+
+        [Fact]
+        public void FullItemPoolWithNoSparkTakesTheNextSlotInsteadOfHanging()
+        {
+            using (BrivoLor game = Play.Start())
+            {
+                ItemManager items = game.item_manager;
+                items.DestroyAllClear();
+                Thread fill = new Thread(() =>
+                {
+                    for (int i = 0; i <= ItemManager.MAX_ITEMS; i++)
+                        items.CreateItem(BrivoLor.ARENA_CENTER, ItemType.SUPERSPARK);
+                }) { IsBackground = true };
+                fill.Start();
+                Assert.True(fill.Join(5000));
+                Assert.Equal(ItemManager.MAX_ITEMS - 1, items.num_items);
             }
         }
     }

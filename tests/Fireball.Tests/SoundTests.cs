@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -56,6 +57,26 @@ namespace Fireball.Tests
                 Assert.True(cue.IsPlaying);
                 Assert.False(old.IsPlaying);
                 Assert.True(old.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void StopCueStopsTheCueThatPlayCueStarted()
+        {
+            FieldInfo engine = typeof(AudioManager).GetField("engine", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo active = typeof(AudioEngine).GetField("ActiveCues", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (BrivoLor game = Play.Start())
+            {
+                string name = game.music_names[1];
+                game.audio.PlayCue(name);
+                Play.Frames(game, 3);
+                Cue cue = ((List<Cue>)active.GetValue(engine.GetValue(game.audio))).Single(c => c.Name == name);
+                Assert.True(cue.IsPlaying);
+
+                game.audio.StopCue(name);
+                Play.Frames(game, 1);
+                Assert.False(cue.IsPlaying);
+                Assert.True(cue.IsDisposed);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 
@@ -9,6 +10,7 @@ namespace Fireball
         SoundBank sounds;
         WaveBank waves;
         Cue musicCue;
+        Dictionary<string, Cue> playingCues = new Dictionary<string, Cue>();
 
         public BrivoLor game;
 
@@ -50,14 +52,21 @@ namespace Fireball
         {
             if (game.option_sfx)
             {
-                sounds.PlayCue(cueName);
+                Cue cue = GetCue(cueName);
+                cue.Play();
+                playingCues[cueName] = cue;
             }
         }
 
         public void StopCue(string cueName)
         {
-            Cue cue = GetCue(cueName);
-            cue.Stop(AudioStopOptions.Immediate);
+            Cue cue;
+            if (playingCues.TryGetValue(cueName, out cue))
+            {
+                playingCues.Remove(cueName);
+                cue.Stop(AudioStopOptions.Immediate);
+                cue.Dispose();
+            }
         }
 
         public void PlayMusic(string cueName)

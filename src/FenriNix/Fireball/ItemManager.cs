@@ -90,7 +90,8 @@ namespace Fireball
             else
             {
                 next_item = (next_item + 1) % MAX_ITEMS;
-                while (item[next_item].type != ItemType.SPARK)
+                int tries = 0;
+                while (item[next_item].type != ItemType.SPARK && tries++ < MAX_ITEMS)
                 {
                     next_item = (next_item + 1) % MAX_ITEMS;
                 }
