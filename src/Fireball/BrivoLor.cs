@@ -673,9 +673,9 @@ namespace Fireball {
             bloom = new BloomComponent(this);
             Components.Add(bloom);
 
-            particle_manager = new ParticleManager[10];
+            particle_manager = new ParticleManager[(int)ParticleType.NUM_PARTICLE_TYPES];
 
-            for (int i = 0; i < 10; i++) {
+            for (int i = 0; i < (int)ParticleType.NUM_PARTICLE_TYPES; i++) {
                 particle_manager[i] = new ParticleManager((ParticleType)i, this, ParticleManager.max_pt[i]);
             }
 
@@ -693,18 +693,18 @@ namespace Fireball {
             input = new InputHandler(this);
 
             // We have three layers of UI_Managers (0 for back, 1 for normal, 2 for menus)
-            ui_manager = new UIManager[3];
+            ui_manager = new UIManager[(int)UILayerTypes.NUM_LAYER_TYPES];
 
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < (int)UILayerTypes.NUM_LAYER_TYPES; i++) {
                 ui_manager[i] = new UIManager(this);
             }
 
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < (int)UILayerTypes.NUM_LAYER_TYPES; i++) {
                 ui_manager[i].Initialize(i);
             }
 
-            textures = new Texture2D[60];
-            texture_centers = new Vector2[60];
+            textures = new Texture2D[(int)TextureList.NUM_TEXTURELIST];
+            texture_centers = new Vector2[(int)TextureList.NUM_TEXTURELIST];
 
             for (int i = 0; i < PlayerManager.MAX_PLAYERS; i++) {
                 player_manager.player[i].input = input;
@@ -716,7 +716,7 @@ namespace Fireball {
             SignedInGamer.SignedOut += new EventHandler<SignedOutEventArgs>(SignOut);
             SignedInGamer.SignedIn += new EventHandler<SignedInEventArgs>(SignIn);
 
-            top_scores = new TopScoreListContainer(SCOREBOARDS, 1000, this);
+            top_scores = new TopScoreListContainer(SCOREBOARDS, GameSaveData.MAX_GLOBALS, this);
 
         }
 
@@ -751,7 +751,7 @@ namespace Fireball {
 
             ResetGameplay(true);
             ReturnToMenu();
-            top_scores = new TopScoreListContainer(SCOREBOARDS, 1000, this);
+            top_scores = new TopScoreListContainer(SCOREBOARDS, GameSaveData.MAX_GLOBALS, this);
             m_sync_manager.stop(null);
             next_game_state = GameState.GS_START;
         }
@@ -795,12 +795,12 @@ namespace Fireball {
             sprite_batch = new SpriteBatch(GraphicsDevice);
 
             // Load assets
-            for (int i = 0; i < 60; i++) {
+            for (int i = 0; i < (int)TextureList.NUM_TEXTURELIST; i++) {
                 LoadTexture(i);
             }
 
-            texture_centers[2] = Vector2.Zero;
-            texture_centers[3] = Vector2.Zero;
+            texture_centers[(int)TextureList.CORNER_CURVE] = Vector2.Zero;
+            texture_centers[(int)TextureList.CORNER_CURVE_BACK] = Vector2.Zero;
 
 
             refraction_effect = this.Content.Load<Effect>("Refraction");
@@ -888,7 +888,7 @@ namespace Fireball {
                 }
 
                 if (game_state == GameState.GS_GAMEPLAY &&
-                    (paused || sub_state == 7)) {
+                    (paused || sub_state == (int)GameSubState.RESPAWN_WAIT)) {
                     music_volume = Math.Max(0f, music_volume - (5.0f / 60.0f));
                 }
             } else {
@@ -919,20 +919,20 @@ namespace Fireball {
                     temp_pos = SCREEN_CENTER - (Vector2.UnitY * 220f);
 
                     if (!ui_manager[1].TypeExists(UIElementType.BRIVOLORS)) {
-                        ui_manager[1].CreateUIElement(temp_pos, 4000, UIElementType.BRIVOLORS);
+                        ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_MEDIUM1, UIElementType.BRIVOLORS);
                     }
 
                     temp_pos = SCREEN_CENTER - (Vector2.UnitY * 120f) + (Vector2.UnitX * 40f);
 
                     if (!ui_manager[1].TypeExists(UIElementType.FIREBALL)) {
-                        ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.FIREBALL);
+                        ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.FIREBALL);
                     }
 
                     temp_pos = SCREEN_CENTER + (Vector2.UnitY * 140f);
 
-                    start_ui = ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.JUST_TEXT, "Press Start");
+                    start_ui = ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.JUST_TEXT, "Press Start");
 
-                    PlayMusicTrack(0);
+                    PlayMusicTrack((int)MusicType.MENU);
                     sub_state = 1;
                     break;
 
@@ -967,29 +967,29 @@ namespace Fireball {
             for (int l = 0; l < BrivoLor.SCOREBOARDS; l++) {
                 top_scores.fillPageFromFullList(l, 0, temp_scores);
 
-                int c = Math.Min(top_scores.getFullListSize(l), 1000);
+                int c = Math.Min(top_scores.getFullListSize(l), GameSaveData.MAX_GLOBALS);
 
                 for (int i = 0; i < c; i++) {
-                    stats.global_scores[l * 1000 + i] = temp_scores[i].Score;
-                    stats.global_combos[l * 1000 + i] = temp_scores[i].Combo;
-                    stats.global_names[l * 1000 + i] = temp_scores[i].Gamertag;
+                    stats.global_scores[l * GameSaveData.MAX_GLOBALS + i] = temp_scores[i].Score;
+                    stats.global_combos[l * GameSaveData.MAX_GLOBALS + i] = temp_scores[i].Combo;
+                    stats.global_names[l * GameSaveData.MAX_GLOBALS + i] = temp_scores[i].Gamertag;
                 }
             }
         }
 
         public void LoadGlobalScores() {
             for (int l = 0; l < BrivoLor.SCOREBOARDS; l++) {
-                for (int i = 0; i < 1000; i++) {
-                    if (stats.global_scores[l * 1000 + i] > 0) {
+                for (int i = 0; i < GameSaveData.MAX_GLOBALS; i++) {
+                    if (stats.global_scores[l * GameSaveData.MAX_GLOBALS + i] > 0) {
                         TopScoreEntry entry = new TopScoreEntry("", 0L, 0);
-                        entry.Gamertag = stats.global_names[l * 1000 + i];
-                        entry.Score = stats.global_scores[l * 1000 + i];
-                        entry.Combo = stats.global_combos[l * 1000 + i];
+                        entry.Gamertag = stats.global_names[l * GameSaveData.MAX_GLOBALS + i];
+                        entry.Score = stats.global_scores[l * GameSaveData.MAX_GLOBALS + i];
+                        entry.Combo = stats.global_combos[l * GameSaveData.MAX_GLOBALS + i];
 
                         top_scores.AddEntryRaw(l, entry);
                     }
                     else {
-                        i = 1000;
+                        i = GameSaveData.MAX_GLOBALS;
                     }
                 }
             }
@@ -1019,7 +1019,7 @@ namespace Fireball {
             }
         }
 
-        private TopScoreEntry[] temp_scores = new TopScoreEntry[1000];
+        private TopScoreEntry[] temp_scores = new TopScoreEntry[GameSaveData.MAX_GLOBALS];
 
         // Game states
         public void MainMenuUpdate() {
@@ -1031,18 +1031,18 @@ namespace Fireball {
                     temp_pos = SCREEN_CENTER - Vector2.UnitY * 220f;
 
                     if (!ui_manager[1].TypeExists(UIElementType.BRIVOLORS)) {
-                        ui_manager[1].CreateUIElement(temp_pos, 4000, UIElementType.BRIVOLORS);
+                        ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_MEDIUM1, UIElementType.BRIVOLORS);
                     }
 
                     temp_pos = SCREEN_CENTER - Vector2.UnitY * 120f + Vector2.UnitX * 40f;
 
                     if (!ui_manager[1].TypeExists(UIElementType.FIREBALL)) {
-                        ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.FIREBALL);
+                        ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.FIREBALL);
                     }
 
                     temp_pos = SCREEN_CENTER - Vector2.UnitY * 10f;
 
-                    menu_ui = ui_manager[1].CreateUIElement(temp_pos, 4000, UIElementType.MAIN_MENU);
+                    menu_ui = ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_MEDIUM1, UIElementType.MAIN_MENU);
 
                     player_manager.num_players = 1;
 
@@ -1050,7 +1050,7 @@ namespace Fireball {
                     menu_state = 0;
                     menu_selection = 0;
 
-                    PlayMusicTrack(0);
+                    PlayMusicTrack((int)MusicType.MENU);
 
                     input.SoloPushedBack();
                     input.SoloPushedStart();
@@ -1103,7 +1103,7 @@ namespace Fireball {
                                     case 2:
                                         menu_state = 1;
                                         ui_manager[1].DestroyAll();
-                                        ui_manager[1].CreateUIElement(SCREEN_CENTER, 8000, UIElementType.HOW_TO_PLAY);
+                                        ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH3, UIElementType.HOW_TO_PLAY);
                                         how_to_play_stage = 0;
 
                                         audio.PlayCue("ui_select");
@@ -1223,9 +1223,9 @@ namespace Fireball {
                 case 0:
                     for (int i = 0; i < 10; i++) {
                         sb_rank[i] = (page * 10) + i + 1;
-                        sb_scores[i] = stats.local_scores[(sb * 100) + (page * 10) + i];
-                        sb_combos[i] = stats.local_combos[(sb * 100) + (page * 10) + i];
-                        sb_names[i] = stats.local_names[(sb * 100) + (page * 10) + i];
+                        sb_scores[i] = stats.local_scores[(sb * GameSaveData.MAX_LOCALS) + (page * 10) + i];
+                        sb_combos[i] = stats.local_combos[(sb * GameSaveData.MAX_LOCALS) + (page * 10) + i];
+                        sb_names[i] = stats.local_names[(sb * GameSaveData.MAX_LOCALS) + (page * 10) + i];
                     }
                     break;
                 case 1:
@@ -1318,10 +1318,10 @@ namespace Fireball {
                         menu_selection = 0;
                     }
 
-                    ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.WAVE_SELECT);
+                    ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.WAVE_SELECT);
                     sub_state = 1;
 
-                    PlayMusicTrack(0);
+                    PlayMusicTrack((int)MusicType.MENU);
 
                     sb_page = 0;
 
@@ -1372,7 +1372,7 @@ namespace Fireball {
                     else if (input.Controllers[0].ButtonX == 1) {
                         if (trial_mode) {
                             temp_pos = SCREEN_CENTER + Vector2.UnitY * 218f;
-                            int ui = ui_manager[1].CreateUIElement(temp_pos, 8000, UIElementType.JUST_TEXT, "FULL GAME ONLY");
+                            int ui = ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH3, UIElementType.JUST_TEXT, "FULL GAME ONLY");
 
                             if (ui > -1) {
                                 ui_manager[1].ui_element[ui].death_timer = 2.5f;
@@ -1481,10 +1481,10 @@ namespace Fireball {
                         menu_selection = 0;
                     }
 
-                    ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.CHALLENGE_SELECT);
+                    ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.CHALLENGE_SELECT);
                     sub_state = 1;
 
-                    PlayMusicTrack(0);
+                    PlayMusicTrack((int)MusicType.MENU);
 
                     sb_page = 0;
 
@@ -1542,7 +1542,7 @@ namespace Fireball {
                     else if (input.Controllers[0].ButtonX == 1) {
                         if (trial_mode) {
                             temp_pos = SCREEN_CENTER + Vector2.UnitY * 218f;
-                            int ui = ui_manager[1].CreateUIElement(temp_pos, 8000, UIElementType.JUST_TEXT, "FULL GAME ONLY");
+                            int ui = ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH3, UIElementType.JUST_TEXT, "FULL GAME ONLY");
 
                             if (ui > -1) {
                                 ui_manager[1].ui_element[ui].death_timer = 2.5f;
@@ -1616,7 +1616,7 @@ namespace Fireball {
                 case 0:
                     menu_selection = 0;
 
-                    ui_manager[1].CreateUIElement(temp_pos, 7000, UIElementType.DIFFICULTY_SELECT);
+                    ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_HIGH1, UIElementType.DIFFICULTY_SELECT);
                     sub_state = 1;
                     break;
                 case 1:
@@ -1677,7 +1677,7 @@ namespace Fireball {
                     sub_state = 2;
                     state_timer = 0f;
 
-                    PlayMusicTrack(4);
+                    PlayMusicTrack((int)MusicType.ENDING);
 
                     ending_fade = 0f;
                     bg_flash = 1f;
@@ -1748,7 +1748,7 @@ namespace Fireball {
         public void AddCreditTitle(string s, float delay) {
             credit_timer += delay;
 
-            int ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 200f, 7500, UIElementType.CREDIT_TITLE, s);
+            int ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 200f, UIManager.SORT_HIGH2, UIElementType.CREDIT_TITLE, s);
             ui_manager[1].ui_element[ui].anim_state4 = credit_timer;
             ui_manager[1].ui_element[ui].death_timer = credit_timer + 8f;
         }
@@ -1756,7 +1756,7 @@ namespace Fireball {
         public void AddCredit(string s, float delay) {
             credit_timer += delay;
 
-            int ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 200f, 7500, UIElementType.CREDIT, s);
+            int ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 200f, UIManager.SORT_HIGH2, UIElementType.CREDIT, s);
             ui_manager[1].ui_element[ui].anim_state4 = credit_timer;
             ui_manager[1].ui_element[ui].death_timer = credit_timer + 8f;
         }
@@ -1774,7 +1774,7 @@ namespace Fireball {
             ui_manager[2].Update(true);
 
             // Clear particles
-            for (int i = 0; i < 10; i++) {
+            for (int i = 0; i < (int)ParticleType.NUM_PARTICLE_TYPES; i++) {
                 particle_manager[i].DestroyAll();
             }
 
@@ -1798,7 +1798,7 @@ namespace Fireball {
             cell_manager.ResetCells();
 
             // Destroy particles
-            for (int i = 0; i < 10; i++) {
+            for (int i = 0; i < (int)ParticleType.NUM_PARTICLE_TYPES; i++) {
                 particle_manager[i].DestroyAll();
             }
 
@@ -1824,8 +1824,8 @@ namespace Fireball {
                 float temp_f;
 
                 switch (sub_state) {
-                    case 0:
-                    case 1:
+                    case (int)GameSubState.NEW_GAME:
+                    case (int)GameSubState.RESPAWN:
                         bg_rot = 0.0f;
                         if ((challenge > -1 && stats.high_wave_unlocked > 0) || wave_num > 1) {
                             how_to_play = false;
@@ -1853,25 +1853,25 @@ namespace Fireball {
 
                         if (!how_to_play) {
                             if (challenge < 0) {
-                                ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
+                                ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
                             }
                             else {
-                                ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, GetChallengeName(challenge));
+                                ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, GetChallengeName(challenge));
                             }
 
-                            if (sub_state == 0) {
+                            if (sub_state == (int)GameSubState.NEW_GAME) {
                                 temp_pos.X = 210f;
                                 temp_pos.Y = 660f;
 
-                                int temp_ui = ui_manager[1].CreateUIElement(temp_pos, 4000, UIElementType.JUST_TEXT_MINOR, "RB/LB - Music Track");
+                                int temp_ui = ui_manager[1].CreateUIElement(temp_pos, UIManager.SORT_MEDIUM1, UIElementType.JUST_TEXT_MINOR, "RB/LB - Music Track");
                                 ui_manager[1].ui_element[temp_ui].death_timer = 3f;
                             }
                         }
 
-                        sub_state = 2;
+                        sub_state = (int)GameSubState.SPAWN_WAVE;
                         break;
 
-                    case 2:
+                    case (int)GameSubState.SPAWN_WAVE:
 
                         PlayGameplayMusicTrack();
 
@@ -1881,27 +1881,27 @@ namespace Fireball {
 
                         ResetCameraData();
                         if (how_to_play) {
-                            sub_state = 8;
+                            sub_state = (int)GameSubState.HOW_TO_PLAY;
                             how_to_play_stage = 0;
                             showed_how_to_play = true;
                         }
                         else {
                             if (!ui_manager[0].TypeExists(UIElementType.LEVEL_PROGRESS)) {
-                                ui_manager[0].CreateUIElement(ARENA_CENTER, 1000, UIElementType.LEVEL_PROGRESS);
-                                ui_manager[1].CreateUIElement(temp_pos - Vector2.UnitY * 300f, 1000, UIElementType.BOOST_METER);
-                                ui_manager[1].CreateUIElement(temp_pos + Vector2.UnitY * 300f, 1000, UIElementType.SCORE_TOTAL);
+                                ui_manager[0].CreateUIElement(ARENA_CENTER, UIManager.SORT_LOW1, UIElementType.LEVEL_PROGRESS);
+                                ui_manager[1].CreateUIElement(temp_pos - Vector2.UnitY * 300f, UIManager.SORT_LOW1, UIElementType.BOOST_METER);
+                                ui_manager[1].CreateUIElement(temp_pos + Vector2.UnitY * 300f, UIManager.SORT_LOW1, UIElementType.SCORE_TOTAL);
                             }
 
-                            sub_state = 3;
+                            sub_state = (int)GameSubState.GAMEPLAY;
 
                             audio.PlayCue("player_spawn");
                         }
                         break;
 
-                    case 8:
+                    case (int)GameSubState.HOW_TO_PLAY:
                         if (how_to_play) {
                             how_to_play = false;
-                            ui_manager[1].CreateUIElement(SCREEN_CENTER, 8000, UIElementType.HOW_TO_PLAY);
+                            ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH3, UIElementType.HOW_TO_PLAY);
                         }
                         else if (input.SoloPushedStart()) {
                             if (how_to_play_stage == 0) {
@@ -1912,18 +1912,18 @@ namespace Fireball {
                                 ui_manager[1].DestroyType(UIElementType.HOW_TO_PLAY);
                                 audio.PlayCue("ui_move");
                                 if (!ui_manager[0].TypeExists(UIElementType.LEVEL_PROGRESS)) {
-                                    ui_manager[0].CreateUIElement(ARENA_CENTER, 1000, UIElementType.LEVEL_PROGRESS);
-                                    ui_manager[1].CreateUIElement(temp_pos - Vector2.UnitY * 300f, 1000, UIElementType.BOOST_METER);
-                                    ui_manager[1].CreateUIElement(temp_pos + Vector2.UnitY * 300f, 1000, UIElementType.SCORE_TOTAL);
+                                    ui_manager[0].CreateUIElement(ARENA_CENTER, UIManager.SORT_LOW1, UIElementType.LEVEL_PROGRESS);
+                                    ui_manager[1].CreateUIElement(temp_pos - Vector2.UnitY * 300f, UIManager.SORT_LOW1, UIElementType.BOOST_METER);
+                                    ui_manager[1].CreateUIElement(temp_pos + Vector2.UnitY * 300f, UIManager.SORT_LOW1, UIElementType.SCORE_TOTAL);
                                 }
                                 if (challenge < 0) {
-                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
+                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
                                 }
                                 else {
-                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, GetChallengeName(challenge));
+                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, GetChallengeName(challenge));
                                 }
 
-                                sub_state = 3;
+                                sub_state = (int)GameSubState.GAMEPLAY;
 
                                 audio.PlayCue("player_spawn");
                             }
@@ -1935,7 +1935,7 @@ namespace Fireball {
                         }
                         break;
 
-                    case 3:
+                    case (int)GameSubState.GAMEPLAY:
                         wave_timer += FRAMETIME;
 
                         bool finish = false;
@@ -1950,9 +1950,9 @@ namespace Fireball {
                                 state_timer = 0f;
 
                                 finished = true;
-                                sub_state = 6;
+                                sub_state = (int)GameSubState.FINISHED;
 
-                                ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "COMPLETE!");
+                                ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "COMPLETE!");
 
                                 spawn_manager.SetNextLevelSize();
                             }
@@ -1967,24 +1967,24 @@ namespace Fireball {
 
                                 if (trial_mode && wave_num >= 4) {
                                     finished = true;
-                                    sub_state = 6;
+                                    sub_state = (int)GameSubState.FINISHED;
 
-                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "TRIAL OVER!");
+                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "TRIAL OVER!");
                                 }
                                 else if (wave_num >= 8) {
                                     finished = true;
-                                    sub_state = 6;
+                                    sub_state = (int)GameSubState.FINISHED;
 
-                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "COMPELTE!");
+                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "COMPELTE!");
                                 }
                                 else {
                                     stats.high_wave_unlocked = Math.Max(wave_num, stats.high_wave_unlocked);
 
                                     wave_num = (wave_num % 8) + 1;
 
-                                    sub_state = 4;
+                                    sub_state = (int)GameSubState.WAVE_DONE;
 
-                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
+                                    ui_manager[1].CreateUIElement(SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_UP, "WAVE " + wave_num.ToString());
                                 }
                                 spawn_manager.SetNextLevelSize();
                             }
@@ -2000,7 +2000,7 @@ namespace Fireball {
                             AddToLifetimeScore();
 
                             state_timer = 0f;
-                            sub_state = 5;
+                            sub_state = (int)GameSubState.PLAYER_DEAD;
 
                             bloom.brightness_overload = 0.1f;
 
@@ -2008,8 +2008,8 @@ namespace Fireball {
                         }
                         break;
 
-                    case 4:
-                    case 6:
+                    case (int)GameSubState.WAVE_DONE:
+                    case (int)GameSubState.FINISHED:
                         float wave_width = WeightedAverage(prev_arena_width, next_arena_width, state_timer * 0.5f);
                         float wave_height = WeightedAverage(prev_arena_height, next_arena_height, state_timer * 0.5f);
                         float wave_corner = WeightedAverage(prev_arena_corner, next_arena_corner, state_timer * 0.5f);
@@ -2043,19 +2043,19 @@ namespace Fireball {
 
                                 player_manager.player[0].Destroy();
 
-                                sub_state = 7;
+                                sub_state = (int)GameSubState.RESPAWN_WAIT;
                                 state_timer = 0f;
 
                                 AddToLifetimeScore();
                             }
                             else {
-                                sub_state = 2;
+                                sub_state = (int)GameSubState.SPAWN_WAVE;
                             }
                         }
 
                         break;
 
-                    case 5:
+                    case (int)GameSubState.PLAYER_DEAD:
                         temp_f = 1280.0f * state_timer * 0.4f / camera.scale;
                         CreateExplosion(player_manager.player[0].position, temp_f, temp_f * 1.2f, 0.1f, false);
 
@@ -2075,12 +2075,12 @@ namespace Fireball {
 
                             pause_state = 0;
 
-                            sub_state = 7;
+                            sub_state = (int)GameSubState.RESPAWN_WAIT;
                         }
 
                         break;
 
-                    case 7:
+                    case (int)GameSubState.RESPAWN_WAIT:
                         pause_menu = false;
 
                         if (PauseMenu()) {
@@ -2102,7 +2102,7 @@ namespace Fireball {
                                         paused = false;
 
                                         // Proceed!
-                                        sub_state = 1;
+                                        sub_state = (int)GameSubState.RESPAWN;
                                     }
                                     else {
                                         bg_flash = 1.0f;
@@ -2119,7 +2119,7 @@ namespace Fireball {
                                 paused = false;
 
                                 // Repeat the wave!
-                                sub_state = 1;
+                                sub_state = (int)GameSubState.RESPAWN;
                             }
                         }
 
@@ -2129,14 +2129,14 @@ namespace Fireball {
                 ResetSoundCounts();
                 input.Update();
 
-                if (sub_state != 8) {
+                if (sub_state != (int)GameSubState.HOW_TO_PLAY) {
                     player_manager.Update();
                     enemy_manager.Update();
                     spawn_manager.Update();
                     item_manager.Update();
 
 
-                    for (int i = 0; i < 10; i++) {
+                    for (int i = 0; i < (int)ParticleType.NUM_PARTICLE_TYPES; i++) {
                         particle_manager[i].Update();
                     }
                 }
@@ -2162,17 +2162,17 @@ namespace Fireball {
         public void PlayGameplayMusicTrack() {
             if (challenge < 0) {
                 switch (music_gameplay_offset) {
-                    case 0: PlayMusicTrack(1); break;
-                    case 1: PlayMusicTrack(2); break;
-                    case 2: PlayMusicTrack(3); break;
+                    case 0: PlayMusicTrack((int)MusicType.WAVES); break;
+                    case 1: PlayMusicTrack((int)MusicType.CHALLENGE); break;
+                    case 2: PlayMusicTrack((int)MusicType.ALTERNATE); break;
                 }
             }
 
             else {
                 switch (music_gameplay_offset) {
-                    case 0: PlayMusicTrack(2); break;
-                    case 1: PlayMusicTrack(3); break;
-                    case 2: PlayMusicTrack(1); break;
+                    case 0: PlayMusicTrack((int)MusicType.CHALLENGE); break;
+                    case 1: PlayMusicTrack((int)MusicType.ALTERNATE); break;
+                    case 2: PlayMusicTrack((int)MusicType.WAVES); break;
                 }
             }
         }
@@ -2189,7 +2189,7 @@ namespace Fireball {
             switch (pause_state) {
                 case 0:
                     if (!pause_hide) {
-                        pause_ui = ui_manager[2].CreateUIElement(temp_pos + Vector2.UnitY * 160f, 7500, UIElementType.PAUSE_MENU);
+                        pause_ui = ui_manager[2].CreateUIElement(temp_pos + Vector2.UnitY * 160f, UIManager.SORT_HIGH2, UIElementType.PAUSE_MENU);
                     }
                     else {
                         pause_ui = -1;
@@ -2405,7 +2405,7 @@ namespace Fireball {
                 ui_manager[2].DestroyType(UIElementType.JUST_TEXT);
 
                 Vector2 temp_pos = SCREEN_CENTER - Vector2.UnitY * 270f;
-                int ui = ui_manager[2].CreateUIElement(temp_pos, 8000, UIElementType.JUST_TEXT, "PROFILE CANNOT BUY GAMES");
+                int ui = ui_manager[2].CreateUIElement(temp_pos, UIManager.SORT_HIGH3, UIElementType.JUST_TEXT, "PROFILE CANNOT BUY GAMES");
                 if (ui > -1) {
                     ui_manager[2].ui_element[ui].death_timer = 2.5f;
                 }
@@ -2651,7 +2651,7 @@ namespace Fireball {
         private void DrawParticlesBG() {
             for (int i = 0; i < particle_manager[(int)ParticleType.BG_CIRCLE].MAX_PARTICLES; i++) {
                 if (particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].alive) {
-                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], PositionTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].position), null, particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].color, particle_manager[0].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], ScaleTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].scale), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], PositionTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].position), null, particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].color, particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].rotation, texture_centers[particle_manager[(int)ParticleType.BG_CIRCLE].texture_index], ScaleTransform(particle_manager[(int)ParticleType.BG_CIRCLE].particle[i].scale), SpriteEffects.None, 0);
                 }
             }
 
@@ -3073,7 +3073,7 @@ namespace Fireball {
                 return false;
             }
 
-            int l_ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 280f - Vector2.UnitX * 360f, 8000, UIElementType.JUST_TEXT, "LOADING...");
+            int l_ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 280f - Vector2.UnitX * 360f, UIManager.SORT_HIGH3, UIElementType.JUST_TEXT, "LOADING...");
             if (l_ui > -1) {
                 ui_manager[1].ui_element[l_ui].alpha = 1f;
                 ui_manager[1].ui_element[l_ui].death_timer = 1f;
@@ -3153,7 +3153,7 @@ namespace Fireball {
                 return;
             }
 
-            int l_ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 280f - Vector2.UnitX * 360f, 8000, UIElementType.JUST_TEXT, "SAVING...");
+            int l_ui = ui_manager[1].CreateUIElement(SCREEN_CENTER + Vector2.UnitY * 280f - Vector2.UnitX * 360f, UIManager.SORT_HIGH3, UIElementType.JUST_TEXT, "SAVING...");
             if (l_ui > -1)
             {
                 ui_manager[1].ui_element[l_ui].alpha = 1f;
@@ -3208,14 +3208,14 @@ namespace Fireball {
             GameDataSaved.high_wave_unlocked = stats.high_wave_unlocked;
             GameDataSaved.lifetime_score = stats.lifetime_score;
 
-            for (int i = 0; i < BrivoLor.SCOREBOARDS * 100; i++)
+            for (int i = 0; i < BrivoLor.SCOREBOARDS * GameSaveData.MAX_LOCALS; i++)
             {
                 GameDataSaved.local_scores[i] = stats.local_scores[i];
                 GameDataSaved.local_combos[i] = stats.local_combos[i];
                 GameDataSaved.local_names[i] = stats.local_names[i];
             }
 
-            for (int i = 0; i < BrivoLor.SCOREBOARDS * 1000; i++)
+            for (int i = 0; i < BrivoLor.SCOREBOARDS * GameSaveData.MAX_GLOBALS; i++)
             {
                 GameDataSaved.global_scores[i] = stats.global_scores[i];
                 GameDataSaved.global_combos[i] = stats.global_combos[i];
@@ -3229,14 +3229,14 @@ namespace Fireball {
             stats.high_wave_unlocked = GameDataLoaded.high_wave_unlocked;
             stats.lifetime_score = GameDataLoaded.lifetime_score;
 
-            for (int i = 0; i < BrivoLor.SCOREBOARDS * 100; i++)
+            for (int i = 0; i < BrivoLor.SCOREBOARDS * GameSaveData.MAX_LOCALS; i++)
             {
                 stats.local_scores[i] = GameDataLoaded.local_scores[i];
                 stats.local_combos[i] = GameDataLoaded.local_combos[i];
                 stats.local_names[i] = GameDataLoaded.local_names[i];
             }
 
-            for (int i = 0; i < BrivoLor.SCOREBOARDS * 1000; i++)
+            for (int i = 0; i < BrivoLor.SCOREBOARDS * GameSaveData.MAX_GLOBALS; i++)
             {
                 stats.global_scores[i] = GameDataLoaded.global_scores[i];
                 stats.global_combos[i] = GameDataLoaded.global_combos[i];

@@ -186,7 +186,7 @@ namespace Fireball
 
             if (kills > 0 || bomb_multiplier > 1)
             {
-                int i = game.ui_manager[0].CreateUIElement(position, 4500, UIElementType.COMBO_METER, kills.ToString());
+                int i = game.ui_manager[0].CreateUIElement(position, UIManager.SORT_MEDIUM2, UIElementType.COMBO_METER, kills.ToString());
                 if (i > -1)
                 {
                     game.ui_manager[0].ui_element[i].total = kills;

@@ -50,8 +50,8 @@ namespace Fireball
                     switch (type)
                     {
                         case ItemType.SPARK:
-                            game.particle_manager[0].CreateBGExplosion(position, game.C_red4, game.C_orange4, 0.3f, 0.4f, 0.6f, 1.0f, 0.3f);
-                            game.particle_manager[5].CreateSimpleExplosion(position, 1, game.C_orange5, game.C_yellow5, 
+                            game.particle_manager[(int)ParticleType.BG_CIRCLE].CreateBGExplosion(position, game.C_red4, game.C_orange4, 0.3f, 0.4f, 0.6f, 1.0f, 0.3f);
+                            game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion(position, 1, game.C_orange5, game.C_yellow5, 
                                 game.RandomRange(0.06f, 0.08f), 0.003f, 0.004f, 3f, 4f, 2f);
                             if (game.sound_shield < 1)
                             {
@@ -60,7 +60,7 @@ namespace Fireball
                             }
                             break;
                         case ItemType.SUPERSPARK:
-                            game.particle_manager[0].CreateBGExplosion(position, game.C_orange5, game.C_yellow5, 0.5f, 0.6f, 0.8f, 1.0f, 0.8f);
+                            game.particle_manager[(int)ParticleType.BG_CIRCLE].CreateBGExplosion(position, game.C_orange5, game.C_yellow5, 0.5f, 0.6f, 0.8f, 1.0f, 0.8f);
                             game.audio.PlayCue("enemy_boss_die");
                             break;
                     }
@@ -99,9 +99,9 @@ namespace Fireball
 
 
                 case ItemType.BLACKHOLE:
-                    texture_index = 28;
-                    texture_index2 = 29;
-                    texture_index3 = 30;
+                    texture_index = (int)TextureList.ITEM_SUPER;
+                    texture_index2 = (int)TextureList.ITEM_SUPER_H;
+                    texture_index3 = (int)TextureList.ITEM_SUPER_N;
 
                     scale.X = scale.Y = 1.18f;
                     scale2.X = scale2.Y = 1.1f;
@@ -118,15 +118,15 @@ namespace Fireball
 
                     game.audio.PlayCue("blackhole_spawn");
 
-                    game.particle_manager[0].CreateSimpleExplosion(position, 1, game.C_red4, game.C_pink5, 0.1f, 0.04f, 0.045f, 0.8f, 0.9f, 1.1f);
-                    game.particle_manager[5].CreateSimpleExplosion(position, 1, game.C_pink4, game.C_red4, 0.1f, 0.04f, 0.05f, 0.4f, 0.5f, 0.6f);
-                    game.particle_manager[4].CreateSimpleExplosionOffset(position, 60, game.C_red4, game.C_pink5, 3f, 4f, 0.08f, 0.09f, -0.0012f, -0.001f, 0.4f, 0.6f, 0.9f, 15f);
-                    game.particle_manager[4].CreateSimpleExplosionOffset(position, 40, game.C_red4, game.C_pink5, 5f, 8f, 0.08f, 0.09f, -0.0012f, -0.001f, 0.4f, 0.6f, 0.9f, 20f);
+                    game.particle_manager[(int)ParticleType.BG_CIRCLE].CreateSimpleExplosion(position, 1, game.C_red4, game.C_pink5, 0.1f, 0.04f, 0.045f, 0.8f, 0.9f, 1.1f);
+                    game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion(position, 1, game.C_pink4, game.C_red4, 0.1f, 0.04f, 0.05f, 0.4f, 0.5f, 0.6f);
+                    game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset(position, 60, game.C_red4, game.C_pink5, 3f, 4f, 0.08f, 0.09f, -0.0012f, -0.001f, 0.4f, 0.6f, 0.9f, 15f);
+                    game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset(position, 40, game.C_red4, game.C_pink5, 5f, 8f, 0.08f, 0.09f, -0.0012f, -0.001f, 0.4f, 0.6f, 0.9f, 20f);
                     break;
 
                 case ItemType.SPARK:
-                    texture_index = 37; 
-                    texture_index2 = 37; 
+                    texture_index = (int)TextureList.FX_BALL;
+                    texture_index2 = (int)TextureList.FX_BALL;
 
                     scale.X = scale.Y = 0.13f;
                     scale2.X = scale2.Y = 0.06f;
@@ -144,8 +144,8 @@ namespace Fireball
                     break;
 
                 case ItemType.SUPERSPARK:
-                    texture_index = 22; 
-                    texture_index2 = 41; 
+                    texture_index = (int)TextureList.GRADIENT_CIRCLE;
+                    texture_index2 = (int)TextureList.FX_RING2;
 
                     scale.X = scale.Y = 0.04f;
                     scale2.X = scale2.Y = 0.09f;
@@ -171,7 +171,7 @@ namespace Fireball
             {
                 if (alpha < 1f)
                 {
-                    alpha = Math.Min(1f, alpha + 0.0166666675f * 1f * fade_speed);
+                    alpha = Math.Min(1f, alpha + BrivoLor.FRAMETIME * fade_speed);
                 }
             }
 
@@ -186,12 +186,12 @@ namespace Fireball
                     pulse = (pulse + 0.005f) % (float)(2.0 * Math.PI);
                     pulse_out = .5f + (.5f * (float)Math.Sin(game.pulse));
                     rotation = pulse;
-                    timer -= 0.0166666675f * 1f;
+                    timer -= BrivoLor.FRAMETIME;
                     PullEverything(alpha, 22500, 250000);
                     dir_vec.X = 0.018f;
                     dir_vec.Y = 0.2f;
-                    game.particle_manager[4].CreateStreakWell(position, 1, 550, 4*alpha, 6*alpha, game.C_pink3, game.C_red3, -0.005f, -0.004f, dir_vec, -0.9f, 0);
-                    game.particle_manager[4].CreateStreakWell(position, 1, 450, 5*alpha, 7*alpha, game.C_pink4, game.C_red4, -0.005f, -0.004f, dir_vec, -1f, 0);
+                    game.particle_manager[(int)ParticleType.HOT_STREAK].CreateStreakWell(position, 1, 550, 4*alpha, 6*alpha, game.C_pink3, game.C_red3, -0.005f, -0.004f, dir_vec, -0.9f, 0);
+                    game.particle_manager[(int)ParticleType.HOT_STREAK].CreateStreakWell(position, 1, 450, 5*alpha, 7*alpha, game.C_pink4, game.C_red4, -0.005f, -0.004f, dir_vec, -1f, 0);
                     if (fade_die)
                     {
                         alpha = timer;
@@ -216,7 +216,7 @@ namespace Fireball
                     pulse = (pulse + 0.025f) % (float)(2.0 * Math.PI);
                     pulse_out = .5f + (.5f * (float)Math.Sin(pulse));
                     rotation = pulse;
-                    timer -= 0.0166666675f * 2f;
+                    timer -= BrivoLor.FRAMETIME * 2f;
                     if (fade_die)
                     {
                         alpha = timer;
@@ -242,10 +242,10 @@ namespace Fireball
 
                     if (game.frame_counter_3 == item_num % 3)
                     {
-                        game.particle_manager[1].CreateSimpleExplosion(position, 1, game.C_red4, game.C_yellow5, scale2.X * 0.8f, 0.005f, 0.008f, 0.9f, 1.5f, 0.6f);
+                        game.particle_manager[(int)ParticleType.BG_CONE].CreateSimpleExplosion(position, 1, game.C_red4, game.C_yellow5, scale2.X * 0.8f, 0.005f, 0.008f, 0.9f, 1.5f, 0.6f);
                     }
 
-                    timer -= 0.0166666675f * 2f;
+                    timer -= BrivoLor.FRAMETIME * 2f;
                     if (fade_die)
                     {
                         alpha = timer;

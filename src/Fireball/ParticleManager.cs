@@ -36,16 +36,16 @@ namespace Fireball
 
             switch (type)
             {
-                case ParticleType.BG_CIRCLE: texture_index = 22; break;
-                case ParticleType.BG_CONE: texture_index = 38; break;
-                case ParticleType.COLD_STREAK: texture_index = 38; break;
-                case ParticleType.ICE_SPARK: texture_index = 35; break;
-                case ParticleType.HOT_STREAK: texture_index = 31; break;
-                case ParticleType.HOT_SPARK: texture_index = 32; break;
-                case ParticleType.PLAYER_SPARK: texture_index = 31; break;
-                case ParticleType.SPARKLE: texture_index = 39; break;
-                case ParticleType.SLASH: texture_index = 40; break;
-                case ParticleType.RING: texture_index = 41; break;
+                case ParticleType.BG_CIRCLE: texture_index = (int)TextureList.GRADIENT_CIRCLE; break;
+                case ParticleType.BG_CONE: texture_index = (int)TextureList.FX_BEAM; break;
+                case ParticleType.COLD_STREAK: texture_index = (int)TextureList.FX_BEAM; break;
+                case ParticleType.ICE_SPARK: texture_index = (int)TextureList.ICE_SPARK; break;
+                case ParticleType.HOT_STREAK: texture_index = (int)TextureList.HOT_STREAK; break;
+                case ParticleType.HOT_SPARK: texture_index = (int)TextureList.HOT_SPARK; break;
+                case ParticleType.PLAYER_SPARK: texture_index = (int)TextureList.HOT_STREAK; break;
+                case ParticleType.SPARKLE: texture_index = (int)TextureList.FX_BURST; break;
+                case ParticleType.SLASH: texture_index = (int)TextureList.FX_RING; break;
+                case ParticleType.RING: texture_index = (int)TextureList.FX_RING2; break;
             }
         }
 
@@ -83,7 +83,7 @@ namespace Fireball
                 dir = Vector2.UnitY * -1;
                 float sp = game.RandomRange(spd_min, spd_max);
                 particle[next_particle].Create(pos, dir,
-                    sp, game.RandomRange(dcy, dcy * 1.5f), 0.0001f, game.RandomRange(0, 6.2831855f), 0.002f,
+                    sp, game.RandomRange(dcy, dcy * 1.5f), 0.0001f, game.RandomRange(0, BrivoLor.DEGREES_360), 0.002f,
                     Vector2.One * game.RandomRange(sz_min, sz_max),
                     Vector2.One * grw,
                     Color.Lerp(clr1, clr2, game.RandomRange(0, 1)),
@@ -481,7 +481,7 @@ namespace Fireball
             for (int i = 0; i < cnt; i++)
             {
                 particle[next_particle].Create(pos, Vector2.Zero,
-                    0, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, 6.2831855f), 0,
+                    0, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, BrivoLor.DEGREES_360), 0,
                     Vector2.One * sz,
                     Vector2.One * game.RandomRange(grw1, grw2),
                     Color.Lerp(clr1, clr2, game.RandomRange(0, 1)),
@@ -497,7 +497,7 @@ namespace Fireball
             for (int i = 0; i < cnt; i++)
             {
                 particle[next_particle].Create(pos, Vector2.Zero,
-                    0, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, 6.2831855f),
+                    0, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, BrivoLor.DEGREES_360),
                     game.RandomRange(rot1, rot2),
                     Vector2.One * game.RandomRange(sz1, sz2),
                     Vector2.One * grw,
@@ -518,7 +518,7 @@ namespace Fireball
                 dir = game.RandomUnitVector();
                 spd = game.RandomRange(spd1, spd2);
                 particle[next_particle].Create(pos, dir,
-                    spd, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, 6.2831855f), 
+                    spd, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, BrivoLor.DEGREES_360), 
                     game.RandomRange(-0.03f, 0.03f),
                     Vector2.One * game.RandomRange(sz1, sz2),
                     Vector2.One * game.RandomRange(grw1, grw2),
@@ -562,7 +562,7 @@ namespace Fireball
                 p = dir * dist;
                 spd = game.RandomRange(spd1, spd2);
                 particle[next_particle].Create(pos + p, dir,
-                    spd, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, 6.2831855f),
+                    spd, game.RandomRange(dcy1, dcy2), 0, game.RandomRange(0, BrivoLor.DEGREES_360),
                     game.RandomRange(-0.03f, 0.03f),
                     Vector2.One * game.RandomRange(sz1, sz2),
                     Vector2.One * game.RandomRange(grw1, grw2),
@@ -604,7 +604,7 @@ namespace Fireball
             {
                 dir = game.RandomUnitVector();
                 p = dir * dist;
-                dir_a = game.RandomRange(0, 6.2831855f);
+                dir_a = game.RandomRange(0, BrivoLor.DEGREES_360);
                 spd = game.RandomRange(spd1, spd2);
                 particle[next_particle].Create(pos + p, dir,
                     spd, 0f, 0.007f, dir_a, spd * 0.01f,
@@ -626,7 +626,7 @@ namespace Fireball
             float dir_a;
             for (int i = 0; i < cnt; i++)
             {
-                dir_a = game.RandomRange(0, 6.2831855f);
+                dir_a = game.RandomRange(0, BrivoLor.DEGREES_360);
                 dir = game.AngleToVector(dir_a);
                 p = dir * dist;
                 spd = game.RandomRange(spd1, spd2);

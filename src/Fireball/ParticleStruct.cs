@@ -80,7 +80,7 @@ namespace Fireball
         {
             if (decay != 0f)
             {
-                alpha -= 0.0166666675f * decay * 1f;
+                alpha -= BrivoLor.FRAMETIME * decay;
 
                 if (alpha < 1f)
                 {

@@ -299,7 +299,7 @@ namespace Fireball {
 				fire_meter = fire_meter - BrivoLor.FRAMETIME * 2f;
 				if( fire_meter <= 0f ) {
 					firing = false;
-					game.particle_manager[1].CreateSimpleExplosion( fire_pos, 1,
+					game.particle_manager[(int)ParticleType.BG_CONE].CreateSimpleExplosion( fire_pos, 1,
 																							color0, color2,  3f, 0.01f, 0.02f, 1.4f, 1.6f, 0.6f );
 					game.particle_manager[(int)ParticleType.RING].CreateBGExplosionRot( fire_pos, color, color2, game.RandomRange( 0, MathHelper.TwoPi ), 0f, 1.2f, 1.2f, 3.5f, 3.9f, 1.2f );
 					PlayShake( VibrationType.BOSS_DIE, 1f, false );
@@ -307,7 +307,7 @@ namespace Fireball {
 					game.AddCombo( fire_kills );
 					game.AddScore( 1000 + fire_kills * ( ( fire_kills + 1 ) / 2 ) * 100 );
 					game.spawn_manager.IncreaseSpawnAccelerator( Math.Min( 0.5f, fire_kills * 0.01f ) );
-					int i = game.ui_manager[0].CreateUIElement( fire_pos, 4500, UIElementType.COMBO_METER2, fire_kills.ToString() );
+					int i = game.ui_manager[0].CreateUIElement( fire_pos, UIManager.SORT_MEDIUM2, UIElementType.COMBO_METER2, fire_kills.ToString() );
 					game.ui_manager[0].ui_element[i].total = fire_kills;
 					game.ui_manager[0].ui_element[i].PostInitialize();
 				}
@@ -315,7 +315,7 @@ namespace Fireball {
 					PlayShake( VibrationType.ENEMY_EXPLODE, 1f - fire_meter, false );
 					fire_kills = fire_kills + game.CreateExplosionNoGradient( fire_pos, 100f + ( 1f - fire_meter ) * 500f, 300f + ( 1 - fire_meter ) * 1200f, 0.25f + (1f - fire_meter) * 0.75f, true, 1 );
 					if( game.frame_counter_2 == 0 ) {
-						game.particle_manager[1].CreateSimpleExplosion( fire_pos, 1,
+						game.particle_manager[(int)ParticleType.BG_CONE].CreateSimpleExplosion( fire_pos, 1,
 																							color0, color2, 0.3f + ( 1f - fire_meter ) * 2.5f, 0.01f, 0.02f, 1.3f, 1.5f, 0.55f );
 					}
 					else {

@@ -471,7 +471,7 @@ namespace Fireball
         }
         public void Update()
         {
-            if (game.sub_state == 3)
+            if (game.sub_state == (int)GameSubState.GAMEPLAY)
             {
                 spawn_acc = Math.Max(1, spawn_acc - (1f / 60f) * 0.25f);
 
@@ -526,7 +526,7 @@ namespace Fireball
                 game.enemy_manager.CreateEnemy(pos + jitter, 0.0f, EnemyType.SWARM);
             }
             float inten = 0.25f + group_size * 0.0125f;
-            game.particle_manager[0].CreateBGExplosion(pos, game.C_blue3, game.C_blue4, inten, inten + 0.1f, 1.2f, 1.5f, 0.35f);
+            game.particle_manager[(int)ParticleType.BG_CIRCLE].CreateBGExplosion(pos, game.C_blue3, game.C_blue4, inten, inten + 0.1f, 1.2f, 1.5f, 0.35f);
         }
         public void SpawnBlackhole()
         {

@@ -158,10 +158,10 @@ namespace Fireball
                     }
                     else
                     {
-                        anim_state3 = (float)game.enemies_killed / (float)(game.d_kill_goal);
+                        anim_state3 = (float)game.enemies_killed / game.d_kill_goal;
                     }
 
-                    if (game.sub_state == 4)
+                    if (game.sub_state == (int)GameSubState.WAVE_DONE)
                     {
                         anim_state4 = 1.0f;
                         anim_state = (anim_state + 0.15f) % (2.0f * (float)(Math.PI));
@@ -666,9 +666,9 @@ namespace Fireball
                 angle = UIElement.ANGLE_INC * (i + 0.5f);
                 v = game.AngleToVector(angle) * UIElement.SEGMENT_DIST;
 
-                game.sprite_batch.Draw(game.textures[19],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
                  game.PositionTransform(position + v),
-                 null, temp, angle, game.texture_centers[19],
+                 null, temp, angle, game.texture_centers[(int)TextureList.GRADIENT_BOX1],
                  game.ScaleTransform(scale), SpriteEffects.None, 0.0f);
             }
 
@@ -848,14 +848,14 @@ namespace Fireball
                 null, temp, 0.0f, game.texture_centers[(int)TextureList.BOX],
                 v, SpriteEffects.None, 0.0f);
 
-            game.sprite_batch.Draw(game.textures[5],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.CIRCLE_LO],
                position - Vector2.UnitX * 248.0f,
-               null, temp, 0.0f, game.texture_centers[5],
+               null, temp, 0.0f, game.texture_centers[(int)TextureList.CIRCLE_LO],
                0.09f, SpriteEffects.None, 0.0f);
 
-            game.sprite_batch.Draw(game.textures[5],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.CIRCLE_LO],
                position + Vector2.UnitX * 248.0f - (1.0f - anim_state3) * 496.0f * Vector2.UnitX,
-               null, temp, 0.0f, game.texture_centers[5],
+               null, temp, 0.0f, game.texture_centers[(int)TextureList.CIRCLE_LO],
                0.09f, SpriteEffects.None, 0.0f);
 
             temp2 = Color.Lerp(game.C_orange6, game.C_yellow6, anim_state2);
@@ -1100,10 +1100,10 @@ namespace Fireball
             if (game.menu_state != 0)
             {
                 temp.A = (byte)(alpha * 224);
-                game.sprite_batch.Draw(game.textures[55],
+                game.sprite_batch.Draw(game.textures[(int)TextureList.PILL_4],
                   position,
                   null, temp,
-                  (float)Math.PI * 0.5f, game.texture_centers[55],
+                  (float)Math.PI * 0.5f, game.texture_centers[(int)TextureList.PILL_4],
                   0.95f, SpriteEffects.None, 0.0f);
             }
 
@@ -1614,9 +1614,9 @@ namespace Fireball
             Vector2 v3 = v1 + v;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[18],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.BOX],
               v3, null, c, 0,
-              game.texture_centers[18], v * 0.015625f,
+              game.texture_centers[(int)TextureList.BOX], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
@@ -1626,9 +1626,9 @@ namespace Fireball
             Vector2 v3 = v1;
             c.A = (byte)(alpha * alpha_mod);
 
-            game.sprite_batch.Draw(game.textures[18],
+            game.sprite_batch.Draw(game.textures[(int)TextureList.BOX],
               v3, null, c, 0,
-              game.texture_centers[18], v * 0.015625f,
+              game.texture_centers[(int)TextureList.BOX], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
 
