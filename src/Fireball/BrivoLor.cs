@@ -2379,7 +2379,7 @@ namespace Fireball {
 
             death_filter = Math.Max(0f, Math.Min(1f, death_filter - 0.005f));
 
-            audio.SetFilter("BombFilter", death_filter * BrivoLor.SIDE_BORDER);
+            audio.SetFilter("BombFilter", death_filter * 100f);
 
             bg_flash = Math.Max(0.0f, Math.Min(1.0f, bg_flash - (2.0f / 60.0f)));
 

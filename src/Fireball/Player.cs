@@ -210,15 +210,15 @@ namespace Fireball {
 		public void Destroy() {
 			alive = false;
 			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
-																					game.C_orange5, game.C_yellow5, 0f,   1.5f,	0.08f, 0.09f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	5f  );
+																					game.C_orange5, game.C_yellow5, 0f,   1.5f,	0.08f, 0.09f,	-0.001f, -0.0008f,	0.3f, 0.4f,	0.9f,	5f  );
 			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
-																					game.C_orange4, game.C_yellow5, 2f,   3f,	0.08f, 0.09f,	-0.0012f, -0.001f,	0.3f, 0.4f,	boost_quick_out,	15f  );
+																					game.C_orange4, game.C_yellow5, 2f,   3f,	0.08f, 0.09f,	-0.0012f, -0.001f,	0.3f, 0.4f,	0.9f,	15f  );
 			game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 60,
-																					game.C_orange5, game.C_yellow5, 4f,   5.5f,	0.05f, 0.06f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	25f  );
+																					game.C_orange5, game.C_yellow5, 4f,   5.5f,	0.05f, 0.06f,	-0.001f, -0.0008f,	0.3f, 0.4f,	0.9f,	25f  );
 			game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, 25,
-																					game.C_red4, game.C_yellow5, 1.5f,  2f,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.45f,	15f  );
+																					game.C_red4, game.C_yellow5, 1.5f,  2f,	0.1f, 0.15f,	0.001f, 0.0012f,	0.3f, 0.4f,	0.45f,	15f  );
 
-			game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.02f, 0.025f,	0.8f, boost_quick_out, 1.1f );
+			game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.02f, 0.025f,	0.8f, 0.9f, 1.1f );
 			game.particle_manager[(int)ParticleType.SLASH].CreateSimpleExplosion( position, 1,	game.C_orange5, game.C_yellow5,	0.2f, 0.02f, 0.025f,	0.4f, 0.5f, 0.6f );
 
 			PlayShake( VibrationType.PLAYER_DEATH, 1f, false );
@@ -236,15 +236,15 @@ namespace Fireball {
 				if( alpha > 0 ) {
 					float a = alpha * 2;
 					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, 2,
-																							game.C_red3, game.C_red4, 1 + a,  1.5f + a,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.25f,	8f * a  );
+																							game.C_red3, game.C_red4, 1 + a,  1.5f + a,	0.1f, 0.15f,	0.001f, 0.0012f,	0.3f, 0.4f,	0.25f,	8f * a  );
 					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 4,
-																							game.C_orange5, game.C_yellow5, 0.5f + a,   1 + a * 2,	0.04f, 0.05f,	-0.001f, -0.0008f,	0.3f, 0.4f,	boost_quick_out,	12f * a  );
+																							game.C_orange5, game.C_yellow5, 0.5f + a,   1 + a * 2,	0.04f, 0.05f,	-0.001f, -0.0008f,	0.3f, 0.4f,	0.9f,	12f * a  );
 				}
 				alpha = Math.Min( 1f, alpha + BrivoLor.FRAMETIME * 2f );
 				if( alpha == 1f ) {
-					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES,
-																							game.C_orange4, game.C_yellow5, 0.5f,  1f,	boost_quick_in, quick_in,	0.001f, 0.0012f,	0.3f, 0.4f,	0.3f,	5f  );
-					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.01f, 0.012f,	0.8f, boost_quick_out, 1f );
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosionOffset( position, 20,
+																							game.C_orange4, game.C_yellow5, 0.5f,  1f,	0.1f, 0.15f,	0.001f, 0.0012f,	0.3f, 0.4f,	0.3f,	5f  );
+					game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,	game.C_red4, game.C_orange4,	0.2f, 0.01f, 0.012f,	0.8f, 0.9f, 1f );
 					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 50,
 																							game.C_orange5, game.C_yellow5, 0f,   1f,	0.04f, 0.05f,	-0.001f, -0.0008f,	0.3f, 0.4f,	0.8f,	10f  );
 					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 50,
@@ -262,7 +262,7 @@ namespace Fireball {
 				}
 				else {
 					game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion3( position, 1,
-																							color2, color2, boost_quick_in, 0.2f, boost_quick_in, 0.11f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	0.7f  );
+																							color2, color2, 0.1f, 0.2f, 0.1f, 0.11f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	0.7f  );
 				}
 				game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosion3( position, 1,
 																						color, color2, 0.3f + speed * 0.007f,   1.0f + speed * 0.007f, 0.08f, 0.09f,	-0.0018f, -0.0015f,	 0.5f, 0.6f,	0.8f  );
@@ -414,18 +414,18 @@ namespace Fireball {
 			if( input.Controllers[player_num].ButtonLT > 0 || input.Controllers[player_num].ButtonRT > 0 || input.Controllers[player_num].ButtonA > 0 ) {
 				if( boost_meter > 0 ) {
 					if( !boosting ) {
-						game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, MAX_ACTIVE_SHAKES, 
-																								color2, color, 2.5f, 3.5f, 0.08f, 0.09f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	boost_quick_out,	15f  );
+						game.particle_manager[(int)ParticleType.HOT_SPARK].CreateSimpleExplosionOffset( position, 20, 
+																								color2, color, 2.5f, 3.5f, 0.08f, 0.09f,	-0.0018f, -0.0015f,	 0.4f, 0.5f,	0.9f,	15f  );
 
 						game.particle_manager[(int)ParticleType.HOT_STREAK].CreateSimpleExplosion( position, 1,
-																								game.C_red3, game.C_red4, 0.2f, 0.01f, 0.015f,	 0.8f, boost_quick_out,	 1.0f  );
+																								game.C_red3, game.C_red4, 0.2f, 0.01f, 0.015f,	 0.8f, 0.9f,	 1.0f  );
 
 						game.particle_manager[(int)ParticleType.SLASH].CreateSimpleExplosion( position, 1,
 																								game.C_orange5, game.C_yellow5, 0.25f, 0.014f, 0.018f,	 2.0f, 2.5f,	 2f  );
 						game.audio.PlayCue( "player_boost" );
 					}
 
-						boost_meter = Math.Max( 0f, boost_meter - BrivoLor.FRAMETIME*(game.practice ? quick_in : 0.2f ));
+						boost_meter = Math.Max( 0f, boost_meter - BrivoLor.FRAMETIME*(game.practice ? 0.15f : 0.2f ));
 						boosting = true;
 						AddMotion( game.AngleToVector( rotation + MathHelper.Pi) * ( 0.3f * game.d_player_acc * alpha) );
 				}
