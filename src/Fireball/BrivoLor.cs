@@ -358,7 +358,7 @@ namespace Fireball {
 
         private void LoadTexture(int t_num) {
             textures[t_num] = Content.Load<Texture2D>(texture_files[t_num]);
-            texture_centers[t_num] = new Vector2((float)textures[t_num].Width / 2.0f, (float)textures[t_num].Height / 2.0f);
+            texture_centers[t_num] = new Vector2(textures[t_num].Width / 2.0f, textures[t_num].Height / 2.0f);
         }
 
         // Globals
@@ -2575,7 +2575,6 @@ namespace Fireball {
         #region Draw gameplay
 
         private void DrawPlayer() {
-            Vector2 temp_pos = Vector2.Zero;
             Color c;
             for (int i = 0; i < player_manager.num_players; i++) {
                 if (player_manager.player[i].alive) {
@@ -2593,7 +2592,6 @@ namespace Fireball {
         }
 
         private void DrawPlayer3() {
-            Vector2 temp_pos = Vector2.Zero;
             for (int i = 0; i < player_manager.num_players; i++) {
                 if (player_manager.player[i].alive) {
                     Color c = Color.Lerp(player_manager.player[i].color3, player_manager.player[i].color2, player_manager.player[i].pulse_out);
@@ -2644,7 +2642,7 @@ namespace Fireball {
 
                 c.A = (byte)(Math.Min(255, enemy_manager.enemy[index].alpha * 255));
 
-                sprite_batch.Draw(textures[enemy_manager.enemy[index].texture_index3], PositionTransform(enemy_manager.enemy[index].position), null, c, enemy_manager.enemy[index].rotation, texture_centers[enemy_manager.enemy[index].texture_index3], ScaleTransform(enemy_manager.enemy[index].scale * 1f), SpriteEffects.None, 0);
+                sprite_batch.Draw(textures[enemy_manager.enemy[index].texture_index3], PositionTransform(enemy_manager.enemy[index].position), null, c, enemy_manager.enemy[index].rotation, texture_centers[enemy_manager.enemy[index].texture_index3], ScaleTransform(enemy_manager.enemy[index].scale), SpriteEffects.None, 0);
             }
         }
 
@@ -2663,8 +2661,8 @@ namespace Fireball {
 
             for (int p = 0; p < particle_manager[(int)ParticleType.HOT_STREAK].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.HOT_STREAK].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.HOT_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].color, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.HOT_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].scale), particle_manager[(int)ParticleType.HOT_STREAK].particle[p].sprite_fx, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.HOT_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].color, particle_manager[(int)ParticleType.HOT_STREAK].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.HOT_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.HOT_STREAK].particle[p].scale), particle_manager[(int)ParticleType.HOT_STREAK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2685,8 +2683,8 @@ namespace Fireball {
             }
             for (int p = 0; p < particle_manager[(int)ParticleType.COLD_STREAK].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.COLD_STREAK].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.COLD_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].color, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.COLD_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].scale), particle_manager[(int)ParticleType.COLD_STREAK].particle[p].sprite_fx, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.COLD_STREAK].texture_index], PositionTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].color, particle_manager[(int)ParticleType.COLD_STREAK].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.COLD_STREAK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.COLD_STREAK].particle[p].scale), particle_manager[(int)ParticleType.COLD_STREAK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2710,8 +2708,8 @@ namespace Fireball {
         private void DrawParticlesHot() {
             for (int p = 0; p < particle_manager[(int)ParticleType.HOT_SPARK].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.HOT_SPARK].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.HOT_SPARK].texture_index], PositionTransform(particle_manager[(int)ParticleType.HOT_SPARK].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.HOT_SPARK].particle[p].color, particle_manager[(int)ParticleType.HOT_SPARK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.HOT_SPARK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.HOT_SPARK].particle[p].scale), particle_manager[(int)ParticleType.HOT_SPARK].particle[p].sprite_fx, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.HOT_SPARK].texture_index], PositionTransform(particle_manager[(int)ParticleType.HOT_SPARK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.HOT_SPARK].particle[p].color, particle_manager[(int)ParticleType.HOT_SPARK].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.HOT_SPARK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.HOT_SPARK].particle[p].scale), particle_manager[(int)ParticleType.HOT_SPARK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2721,8 +2719,8 @@ namespace Fireball {
 
             for (int p = 0; p < particle_manager[(int)ParticleType.PLAYER_SPARK].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], PositionTransform(pos + particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].color, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].scale), particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].sprite_fx, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], PositionTransform(pos + particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].color, particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.PLAYER_SPARK].texture_index], ScaleTransform(particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].scale), particle_manager[(int)ParticleType.PLAYER_SPARK].particle[p].sprite_fx, 0);
                 }
             }
         }
@@ -2730,20 +2728,19 @@ namespace Fireball {
         private void DrawParticlesRings() {
             for (int p = 0; p < particle_manager[(int)ParticleType.SLASH].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.SLASH].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.SLASH].texture_index], PositionTransform(particle_manager[(int)ParticleType.SLASH].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.SLASH].particle[p].color, particle_manager[(int)ParticleType.SLASH].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.SLASH].texture_index], ScaleTransform(particle_manager[(int)ParticleType.SLASH].particle[p].scale), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.SLASH].texture_index], PositionTransform(particle_manager[(int)ParticleType.SLASH].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.SLASH].particle[p].color, particle_manager[(int)ParticleType.SLASH].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.SLASH].texture_index], ScaleTransform(particle_manager[(int)ParticleType.SLASH].particle[p].scale), SpriteEffects.None, 0);
                 }
             }
             for (int p = 0; p < particle_manager[(int)ParticleType.RING].MAX_PARTICLES; p++) {
                 if (particle_manager[(int)ParticleType.RING].particle[p].alive) {
-                    sprite_batch.Draw(textures[(int)particle_manager[(int)ParticleType.RING].texture_index], PositionTransform(particle_manager[(int)ParticleType.RING].particle[p].position),
-                                    null, particle_manager[(int)ParticleType.RING].particle[p].color, particle_manager[(int)ParticleType.RING].particle[p].rotation, texture_centers[(int)particle_manager[(int)ParticleType.RING].texture_index], ScaleTransform(particle_manager[(int)ParticleType.RING].particle[p].scale), SpriteEffects.None, 0);
+                    sprite_batch.Draw(textures[particle_manager[(int)ParticleType.RING].texture_index], PositionTransform(particle_manager[(int)ParticleType.RING].particle[p].position),
+                                    null, particle_manager[(int)ParticleType.RING].particle[p].color, particle_manager[(int)ParticleType.RING].particle[p].rotation, texture_centers[particle_manager[(int)ParticleType.RING].texture_index], ScaleTransform(particle_manager[(int)ParticleType.RING].particle[p].scale), SpriteEffects.None, 0);
                 }
             }
         }
 
         private void DrawItems() {
-            Vector2 temp_pos = Vector2.Zero;
             Color c;
             for (int i = 0; i < ItemManager.MAX_ITEMS; i++) {
                 if (item_manager.item[i].alive) {
@@ -2764,7 +2761,6 @@ namespace Fireball {
         }
 
         private void DrawItems2() {
-            Vector2 temp_pos = Vector2.Zero;
             Color c = Color.White;
             int index = blackhole_num;
             if ((index > -1) && (item_manager.item[index].alive)) {
@@ -3247,14 +3243,14 @@ namespace Fireball {
         public void AddFakeLocalScore(int i)
         {
             stats.local_scores[i] = 100 * (500 - i);
-            stats.local_combos[i] = (byte)RandomByteRange(15, 250);
+            stats.local_combos[i] = RandomByteRange(15, 250);
             stats.local_names[i] = "Dummy" + i.ToString();
         }
 
         public void AddFakeGlobalScore(int i)
         {
             stats.global_scores[i] = 10 * (5000 - i);
-            stats.global_combos[i] = (byte)RandomByteRange(15, 250);
+            stats.global_combos[i] = RandomByteRange(15, 250);
             stats.global_names[i] = "Dummy" + i.ToString();
         }
 
@@ -3265,11 +3261,6 @@ namespace Fireball {
 
         private void DeserializeSaveData(Stream stream)
         {
-            if (GameDataLoaded == null)
-            {
-                GameDataLoaded = new GameSaveData();
-            }
-
             GameDataLoaded = serializer.Deserialize(stream) as GameSaveData;
         }
 
@@ -3310,7 +3301,7 @@ namespace Fireball {
         }
 
         public byte RandomByteRange(byte min, byte max) {
-            return (byte)random.Next((int)min, (int)max);
+            return (byte)random.Next(min, max);
         }
 
         public float RandomRange(float min, float max) {
@@ -3430,7 +3421,7 @@ namespace Fireball {
             l_diff.X = vec1.X - vec2.X;
             l_diff.Y = vec1.Y - vec2.Y;
 
-            return (float)Math.Atan2(-l_diff.Y, l_diff.X); ;
+            return (float)Math.Atan2(-l_diff.Y, l_diff.X);
         }
 
         public float ClampAngle(float a1) {
@@ -3600,7 +3591,6 @@ namespace Fireball {
             float l_sq_range2 = range2 * range2;
             float l_length;
             Vector2 l_dist = Vector2.Zero;
-            float l_scale;
             int l_count = 0;
             int index = 0;
 
@@ -3626,8 +3616,6 @@ namespace Fireball {
                         l_length = (float)Math.Sqrt(l_length);
                         l_dist /= l_length;
 
-                        l_scale = ((range2 - l_length) / (range2 - range));
-
                         enemy_manager.enemy[index].movement += l_dist * (push * enemy_manager.enemy[index].push);
                     }
 
@@ -3641,7 +3629,6 @@ namespace Fireball {
             float l_sq_range2 = range2 * range2;
             float l_length;
             Vector2 l_dist = Vector2.Zero;
-            float l_scale;
             int l_count = 0;
             int index = 0;
 
@@ -3671,8 +3658,6 @@ namespace Fireball {
                         l_length = (float)Math.Sqrt(l_length);
                         l_dist /= l_length;
 
-                        l_scale = ((range2 - l_length) / (range2 - range));
-
                         enemy_manager.enemy[index].movement += l_dist * (push * enemy_manager.enemy[index].push);
                     }
 
@@ -3686,7 +3671,6 @@ namespace Fireball {
             float l_sq_range2 = range2 * range2;
             float l_length;
             Vector2 l_dist = Vector2.Zero;
-            float l_scale;
             int l_count = 0;
             int index = 0;
 
@@ -3714,8 +3698,6 @@ namespace Fireball {
                     else if (l_length < l_sq_range2) {
                         l_length = (float)Math.Sqrt(l_length);
                         l_dist /= l_length;
-
-                        l_scale = ((range2 - l_length) / (range2 - range));
 
                         enemy_manager.enemy[index].movement += l_dist * (push * enemy_manager.enemy[index].push);
                     }

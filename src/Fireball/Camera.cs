@@ -143,7 +143,7 @@ namespace Fireball {
 
             if (game.game_state != GameState.GS_GAMEPLAY)
             {
-                center = BrivoLor.SCREEN_CENTER * 0.0f;
+                center = Vector2.Zero;
                 scale = 1.0f;
             }
             else
@@ -158,7 +158,6 @@ namespace Fireball {
 
         public void CalculateScale()
         {
-            scale = scale;
         }
 
         public void CalculateCenter()

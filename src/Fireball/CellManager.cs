@@ -22,7 +22,7 @@ namespace Fireball {
 			cell_cols = 82;
 			num_cells = cell_rows * cell_cols;
 
-			cell_offset = new int[9*1];
+			cell_offset = new int[9];
 
 			cell_offset[0] = -cell_rows - 1;
 			cell_offset[1] = -cell_rows;

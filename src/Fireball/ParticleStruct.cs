@@ -46,10 +46,6 @@ namespace Fireball
         public void Create(Vector2 pos, Vector2 dir, float spd, float dcy, float frc, float rot, float rot_spd,
             Vector2 scl, Vector2 grw, Color clr, float a)
         {
-            if (alive)
-            {
-                alive = true;
-            }
             position = pos;
             alpha = a;
             color = clr;

@@ -286,7 +286,7 @@ namespace Fireball {
 					damage_flash = false;
 				}
 				pulse = ( pulse + 0.05f ) % MathHelper.TwoPi;
-				pulse_out = 0.5f + (float)Math.Sin( (double)pulse ) * 0.5f;
+				pulse_out = 0.5f + (float)Math.Sin( pulse ) * 0.5f;
 
 				ProcessInput();
 				UpdateColor();

@@ -138,7 +138,7 @@ namespace Fireball
             }
             else if (alpha > 0)
             {
-                alpha = Math.Max(0.0f, alpha - fade_speed * 0.01666666f); ;
+                alpha = Math.Max(0.0f, alpha - fade_speed * 0.01666666f);
             }
             else
             {
@@ -172,7 +172,7 @@ namespace Fireball
                     }
 
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.03333333f * 0.5f);
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     break;
                 case UIElementType.BOOST_METER :
                     if (game.player_manager.player[0].boosting)
@@ -189,12 +189,12 @@ namespace Fireball
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.03333333f * 0.5f);
                     game.boost_up = Math.Max(0.0f, game.boost_up - 0.03333333f * 0.5f);
                     
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     break;
                 case UIElementType.SCORE_TOTAL :
 
                     anim_state = (anim_state + 0.05f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     if (game.score_total > total)
                     {
                         anim_state3 = 1.0f;
@@ -213,13 +213,13 @@ namespace Fireball
                     break;
                 case UIElementType.PAUSE_MENU:
                     anim_state = (anim_state + 0.0166666f * 1.5f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     anim_state3 = Math.Max(0.0f, anim_state3 - 0.05f);
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.05f);
                     break;
                 case UIElementType.HOW_TO_PLAY:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     anim_state3 = Math.Max(0.0f, anim_state3 - 0.03333333f);
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.03333333f);
                     break;
@@ -246,23 +246,23 @@ namespace Fireball
                     break;
                 case UIElementType.FIREBALL:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     break;
                 case UIElementType.BRIVOLORS:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     break;
                 case UIElementType.MAIN_MENU:
                 case UIElementType.DIFFICULTY_SELECT:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     anim_state3 = Math.Max(0.0f, anim_state3 - 0.05f);
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.05f);
                     break;
                 case UIElementType.JUST_TEXT:
                 case UIElementType.JUST_TEXT_MINOR:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     anim_state3 = Math.Max(0.0f, anim_state3 - 0.05f);
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.05f);
                     if (death_timer > -1.0f)
@@ -277,7 +277,7 @@ namespace Fireball
                 case UIElementType.CREDIT:
                 case UIElementType.CREDIT_TITLE:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     anim_state4 = Math.Max(0.0f, anim_state4 - 0.01666666f);
                     if (anim_state4 <= 0.0f)
                     {
@@ -299,7 +299,7 @@ namespace Fireball
                 case UIElementType.WAVE_SELECT:
                 case UIElementType.CHALLENGE_SELECT:
                     anim_state = (anim_state + 0.0166666f * 3.0f) % (2.0f * (float)(Math.PI));
-                    anim_state2 = 0.5f + (float)(Math.Sin((double)anim_state) * 0.5);
+                    anim_state2 = 0.5f + (float)(Math.Sin(anim_state) * 0.5);
                     if (game.show_challenge_info == true)
                     {
                         anim_state3 = Math.Min(1.0f, anim_state3 + 0.03333333f * 1.5f);
@@ -451,7 +451,7 @@ namespace Fireball
             int i;
             for (i = 0; i < 8; i++)
             {
-                DrawSmallMessageHighlightFade("Wave " + (i + 1).ToString(), v + v2 * (-3.5f + (float)(i)), game.menu_selection == i, i > game.stats.high_wave_unlocked);
+                DrawSmallMessageHighlightFade("Wave " + (i + 1).ToString(), v + v2 * (-3.5f + i), game.menu_selection == i, i > game.stats.high_wave_unlocked);
             }
 
             temp = Color.Lerp(game.C_blue4, game.C_blue5, anim_state2);
@@ -1110,7 +1110,7 @@ namespace Fireball
             temp = Color.Lerp(game.C_blue5, game.C_blue6, anim_state2 * 0.5f);
             Color temp2 = game.C_blue1;
 
-            Vector2 v = Vector2.UnitX * -0.0f;
+            Vector2 v = Vector2.Zero;
             DrawLargeMessageHighlightFade("WAVES", position + v + Vector2.UnitY * 30.0f, game.menu_selection == 0, false);
             DrawLargeMessageHighlightFade("CHALLENGES", position + v + Vector2.UnitY * 90.0f, game.menu_selection == 1, false);
             DrawSmallMessageHighlightFade("HOW TO PLAY", position + v + Vector2.UnitY * 140.0f, game.menu_selection == 2, false);
@@ -1623,11 +1623,10 @@ namespace Fireball
         public void DrawBox(Color c, Vector2 v1, float sx, float sy, float alpha_mod)
         {
             Vector2 v = Vector2.UnitX * sx + Vector2.UnitY * sy;
-            Vector2 v3 = v1;
             c.A = (byte)(alpha * alpha_mod);
 
             game.sprite_batch.Draw(game.textures[(int)TextureList.BOX],
-              v3, null, c, 0,
+              v1, null, c, 0,
               game.texture_centers[(int)TextureList.BOX], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
@@ -1647,11 +1646,10 @@ namespace Fireball
         public void DrawBoxGradientUpDown(Color c, Vector2 v1, float sx, float sy, float alpha_mod)
         {
             Vector2 v = Vector2.UnitX * sx + Vector2.UnitY * sy;
-            Vector2 v3 = v1;
             c.A = (byte)(alpha * alpha_mod);
 
             game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
-              v3, null, c, 0,
+              v1, null, c, 0,
               game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
@@ -1674,14 +1672,13 @@ namespace Fireball
         public void DrawBoxGradientLeftRight(Color c, Vector2 v1, float sx, float sy, float alpha_mod)
         {
             Vector2 v = Vector2.UnitX * sx + Vector2.UnitY * sy;
-            Vector2 v3 = v1;
             float temp = v.X;
             v.X = v.Y;
             v.Y = temp;
             c.A = (byte)(alpha * alpha_mod);
 
             game.sprite_batch.Draw(game.textures[(int)TextureList.GRADIENT_BOX1],
-              v3, null, c, (float)(Math.PI) * 0.5f,
+              v1, null, c, (float)(Math.PI) * 0.5f,
               game.texture_centers[(int)TextureList.GRADIENT_BOX1], v * 0.015625f,
               SpriteEffects.None, 0.0f);
         }
