@@ -99,9 +99,9 @@ namespace Fireball
 
 
                 case ItemType.BLACKHOLE:
-                    texture_index = (int)TextureList.ITEM_SUPER;
-                    texture_index2 = (int)TextureList.ITEM_SUPER_H;
-                    texture_index3 = (int)TextureList.ITEM_SUPER_N;
+                    texture_index = (int)TextureList.ITEM_BLACKHOLE;
+                    texture_index2 = (int)TextureList.ITEM_BLACKHOLE_H;
+                    texture_index3 = (int)TextureList.ITEM_BLACKHOLE_N;
 
                     scale.X = scale.Y = 1.18f;
                     scale2.X = scale2.Y = 1.1f;
